@@ -46,7 +46,7 @@ namespace Welririx.Core.Reporting
 		private const string _ebReportBy = "ebReportBy";
 		private const string _ebReportDate = "ebReportDate";
 		private const string _ebCategoryId = "rptCategory";
-		private const string _trRptCategoryId = "trRptCategory";
+		private const string _trRptCategoryId = "trCategoryTree";
 
 		#region adhoc rule names
 		

@@ -9,7 +9,7 @@ using System.Web.UI.WebControls;
 
 namespace Welririx.Core.Reporting
 {
-    public partial class AdhocReporting : Page
+    public partial class AdhocReporting : Welririx.UI.Web.Controls.Page
     {
         #region Event Handlers
 

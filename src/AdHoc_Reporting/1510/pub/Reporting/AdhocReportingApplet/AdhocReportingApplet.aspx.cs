@@ -6,7 +6,7 @@ using Converter = Welririx.Core.Converter;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.AppletSupport;
-using Welririx.Core.ServerApplication;
+using static Welririx.Core.ServerApplication;
 
 namespace Welririx.Core.Reporting
 {

@@ -56,6 +56,10 @@ namespace Welririx.Core.Reporting
                     }
                 }
             }
+            catch (System.Threading.ThreadAbortException)
+            {
+                throw;
+            }
             catch (Exception ex)
             {
                 ClearResponse();
