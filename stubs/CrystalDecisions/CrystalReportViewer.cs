@@ -7,17 +7,10 @@ using CrystalDecisions.Shared;
 
 namespace CrystalDecisions.Web
 {
-    /// <summary>
-    /// Renders a ReportDocument: the ReportName and ReportBy parameters, then a table whose header cells
-    /// are the parameters col1..colN and whose rows are the data source's columns Column1..ColumnN.
-    /// </summary>
     public class CrystalReportViewer : Control
     {
         public object ReportSource { get; set; }
 
-        /// <summary>
-        /// The parameter values shown; the report's own parameter fields when not set.
-        /// </summary>
         public ParameterFields ParameterFieldInfo { get; set; }
 
         protected override void Render(HtmlTextWriter writer)

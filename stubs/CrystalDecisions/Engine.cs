@@ -6,10 +6,6 @@ using CrystalDecisions.Shared;
 
 namespace CrystalDecisions.CrystalReports.Engine
 {
-    /// <summary>
-    /// A report loaded from a plain report-definition file. The file lists the report's
-    /// parameter fields, one a line: "parameter: Name". Blank lines and lines starting with '#' are ignored.
-    /// </summary>
     public class ReportDocument
     {
         private readonly PrintOptions printOptions = new PrintOptions();
@@ -26,9 +22,6 @@ namespace CrystalDecisions.CrystalReports.Engine
             get { return parameterFields; }
         }
 
-        /// <summary>
-        /// The report's data: a copy of the table given to SetDataSource (null until then).
-        /// </summary>
         public DataTable DataSource
         {
             get { return dataSource; }
@@ -62,9 +55,6 @@ namespace CrystalDecisions.CrystalReports.Engine
             dataSource = dataTable.Copy();
         }
 
-        /// <summary>
-        /// Sets the single current value of the named parameter field; the field must exist.
-        /// </summary>
         public void SetParameterValue(string name, object value)
         {
             ParameterField field = parameterFields.Find(name, "");

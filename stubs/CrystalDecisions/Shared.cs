@@ -31,10 +31,6 @@ namespace CrystalDecisions.Shared
             fields.Add(field);
         }
 
-        /// <summary>
-        /// The field of that name (case-insensitive) in the main report (reportName ""); null when there is none.
-        /// A stand-in report has no subreports.
-        /// </summary>
         public ParameterField Find(string name, string reportName)
         {
             if (!string.IsNullOrEmpty(reportName))

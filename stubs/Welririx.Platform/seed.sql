@@ -158,3 +158,6 @@ INSERT INTO PREFERENCE VALUES (1, 1, '', '');
 
 CREATE TABLE APPLOG (LOGKEY INTEGER PRIMARY KEY, LOGTIME TIMESTAMP, SOURCE VARCHAR(255), SEVERITY VARCHAR(16), CODE INTEGER, MESSAGE TEXT);
 INSERT INTO APPLOG VALUES (1, NULL, '', '', 0, '');
+
+-- Two public report categories (the module's table): "Payroll Reports" is restricted by the access items above.
+INSERT INTO ADHOCREPORTCATEGORY (CATKEY, CATNAME, CATPARENTKEY) VALUES (2, 'General', 1), (3, 'Payroll Reports', 1);

@@ -22,7 +22,6 @@ namespace Welririx.Core.AccessControl
         UserPreferences Preferences { get; }
     }
 
-    /// <summary>A user of USERS; rights are the ACCESSGRANT rows of the user.</summary>
     [Serializable]
     public class AccessUser : IAccessUser
     {
@@ -44,7 +43,6 @@ namespace Welririx.Core.AccessControl
             get { return preferences; }
         }
 
-        /// <summary>The user of that name (case-insensitive), or null when unknown.</summary>
         public static AccessUser Load(string userName)
         {
             if (string.IsNullOrWhiteSpace(userName))
@@ -59,7 +57,6 @@ namespace Welririx.Core.AccessControl
             return new AccessUser(Converter.CastToInt(rows.Rows[0]["USERKEY"]), Converter.CastToString(rows.Rows[0]["USERNAME"]));
         }
 
-        /// <summary>An id &lt;= 1 needs no right; otherwise the right must be granted.</summary>
         public bool HasAccess(int accessId)
         {
             if (accessId <= 1)
@@ -70,7 +67,6 @@ namespace Welririx.Core.AccessControl
             return Converter.CastToInt(count) > 0;
         }
 
-        /// <summary>The parts are joined with "\"; a path that is not registered is unrestricted.</summary>
         public bool HasAccess(List<string> accessPath)
         {
             if (accessPath == null || accessPath.Count == 0)
@@ -81,13 +77,11 @@ namespace Welririx.Core.AccessControl
             return id <= 1 || HasAccess(id);
         }
 
-        /// <summary>The licence stand-in refuses every licence.</summary>
         public bool HasLicense(string license)
         {
             return false;
         }
 
-        /// <summary>The registered id of the path, else NullDefault.IntDefault (no right needed).</summary>
         public int GetAccessId(string path, ref Result result)
         {
             try
@@ -118,7 +112,6 @@ namespace Welririx.Core.AccessControl
         }
     }
 
-    /// <summary>Per-user preferences in PREFERENCE (PREFKEY = the keys joined with ".").</summary>
     [Serializable]
     public class UserPreferences
     {
@@ -129,7 +122,6 @@ namespace Welririx.Core.AccessControl
             this.userKey = userKey;
         }
 
-        /// <summary>The stored text of the preference, or null when it was never set.</summary>
         public object Get(params string[] keys)
         {
             string key = keys == null ? "" : string.Join(".", keys);
@@ -137,7 +129,6 @@ namespace Welririx.Core.AccessControl
             return value == null || value is DBNull ? null : value;
         }
 
-        /// <summary>Stores the value as text; null removes the preference.</summary>
         public void Set(string key, object value)
         {
             using (var connection = Db.Open())

@@ -6,7 +6,6 @@ namespace Welririx.Core
 {
     public static class Converter
     {
-        /// <summary>null/DBNull/unparsable -> 0; numbers, enums, bools and numeric strings -> int.</summary>
         public static int CastToInt(object value)
         {
             if (value == null || value is DBNull)
@@ -45,7 +44,6 @@ namespace Welririx.Core
             }
         }
 
-        /// <summary>null/DBNull -> ""; otherwise the invariant text of the value.</summary>
         public static string CastToString(object value)
         {
             if (value == null || value is DBNull)

@@ -10,10 +10,6 @@ using Mono.Data.Sqlite;
 
 namespace Welririx.Core.Data
 {
-    /// <summary>
-    /// SQLite access: a new connection per call; the file is created from Scripts on first use.
-    /// Arguments are bound as @p0, @p1, ...; DateTime is stored as 'yyyy-MM-dd HH:mm:ss'.
-    /// </summary>
     public static class Db
     {
         private static readonly object CreateLock = new object();
@@ -21,7 +17,6 @@ namespace Welririx.Core.Data
         private static string connectionString;
         private static string[] scripts;
 
-        /// <summary>The database file path; default appSetting "WelririxDb" (a "~/" path is mapped).</summary>
         public static string ConnectionString
         {
             get
@@ -43,7 +38,6 @@ namespace Welririx.Core.Data
             }
         }
 
-        /// <summary>Scripts run once when the file does not exist; default App_Data/schema/*.sql in name order.</summary>
         public static string[] Scripts
         {
             get
@@ -104,7 +98,6 @@ namespace Welririx.Core.Data
             }
         }
 
-        /// <summary>The rows as a DataTable; a column's type is the common type of its values (object when mixed).</summary>
         public static DataTable Query(SqliteConnection c, SqliteTransaction t, string sql, params object[] args)
         {
             DataTable table = new DataTable();
@@ -174,7 +167,6 @@ namespace Welririx.Core.Data
             }
         }
 
-        /// <summary>The value as stored: DateTime -> 'yyyy-MM-dd HH:mm:ss', enum -> int, char -> text, null -> NULL.</summary>
         public static object ToDbValue(object value)
         {
             if (value == null)
@@ -259,7 +251,6 @@ namespace Welririx.Core.Data
             return connection;
         }
 
-        /// <summary>Builds the database in a temporary file, then moves it in place.</summary>
         private static void Create(string file)
         {
             string folder = Path.GetDirectoryName(Path.GetFullPath(file));

@@ -6,7 +6,6 @@ using System.Reflection;
 
 namespace Welririx.Core.Configuration
 {
-    /// <summary>Enumerates the values of an enum in declared order; display text from [Description] or the name.</summary>
     public class EnumerationUtil : IEnumerable
     {
         private readonly Type enumType;

@@ -15,7 +15,6 @@ namespace Welririx.Core
             MonikerName = monikerName;
         }
 
-        /// <summary>The full moniker, e.g. "Welririx.HR.Employee".</summary>
         public string MonikerName { get; set; }
 
         public string Owner { get; set; }
@@ -24,15 +23,12 @@ namespace Welririx.Core
 
         public string CommonID { get; set; }
 
-        /// <summary>MDTABLE.NAME of the table (filled by ServerApplication.GetMoniker).</summary>
         public string TableName { get; set; }
 
-        /// <summary>MDTABLE.DBTABLE of the table (filled by ServerApplication.GetMoniker).</summary>
         public string DbTable { get; set; }
 
         public int TableKey { get; set; }
 
-        /// <summary>Everything between the first and the last dot: "Owner.HR.Payroll.Payslip" -> "HR.Payroll".</summary>
         public static string GetFamilyName(string moniker)
         {
             if (string.IsNullOrEmpty(moniker))

@@ -1,7 +1,6 @@
 // Stand-in for the Welririx platform: namespaces the module imports, UrlCombine and IAddress. Not the real product.
 namespace Welririx.Core.AppletSupport
 {
-    /// <summary>Marks the namespace; the stand-in has nothing else in it.</summary>
     public static class AppletSupportNamespace
     {
     }
@@ -44,7 +43,6 @@ namespace Welririx.UI.Web.ValidationFramework
 
 namespace Welririx.Property
 {
-    /// <summary>A component that is an address (the module only tests for it).</summary>
     public interface IAddress
     {
     }
@@ -54,7 +52,6 @@ namespace Welririx.Core.Web
 {
     public static class HttpUtility
     {
-        /// <summary>Joins two URL parts with exactly one "/".</summary>
         public static string UrlCombine(string first, string second)
         {
             first = first ?? "";

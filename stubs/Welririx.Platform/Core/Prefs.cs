@@ -3,7 +3,6 @@ using System;
 
 namespace Welririx.Core.Prefs
 {
-    /// <summary>The settings of one dashboard item, given to its preference applet.</summary>
     [Serializable]
     public class MyWelririxItemUserConfig
     {
@@ -22,13 +21,11 @@ namespace Welririx.Core.Prefs
 
         public string Title { get; set; }
 
-        /// <summary>Refresh interval in minutes (0 = never).</summary>
         public int RefreshRate { get; set; }
 
         public string ConfigName { get; set; }
     }
 
-    /// <summary>An applet that edits the preferences of a dashboard item.</summary>
     public interface IMyWelririxPreferenceApplet
     {
     }

@@ -3,7 +3,6 @@ using System.Configuration;
 
 namespace Welririx.Core.ConfigurationNew.Derived.Reporting
 {
-    /// <summary>What ServerApplication.ConfigContext.GetConfig("Reporting") returns.</summary>
     public class ReportingConfig
     {
         public ReportingConfig(ReportingSection section)
@@ -14,7 +13,6 @@ namespace Welririx.Core.ConfigurationNew.Derived.Reporting
         public ReportingSection Config { get; private set; }
     }
 
-    /// <summary>&lt;Reporting&gt;&lt;Families&gt;&lt;Family ...&gt;&lt;Tables&gt;&lt;Table .../&gt;...</summary>
     public class ReportingSection : ConfigurationSection
     {
         [ConfigurationProperty("Families", IsDefaultCollection = false)]
@@ -85,14 +83,12 @@ namespace Welririx.Core.ConfigurationNew.Derived.Reporting
 
     public class TableConfigElement : ConfigurationElement
     {
-        /// <summary>"Owner.Family.CommonID" of the table.</summary>
         [ConfigurationProperty("Moniker", IsRequired = true, IsKey = true)]
         public string Moniker
         {
             get { return (string)base["Moniker"]; }
         }
 
-        /// <summary>MDTABLE.NAME of the table.</summary>
         [ConfigurationProperty("TableName", DefaultValue = "")]
         public string TableName
         {
@@ -105,7 +101,6 @@ namespace Welririx.Core.ConfigurationNew.Derived.Reporting
             get { return (string)base["ScreenName"]; }
         }
 
-        /// <summary>Access id needed to see the table ("" = none).</summary>
         [ConfigurationProperty("AccessId", DefaultValue = "")]
         public string AccessId
         {

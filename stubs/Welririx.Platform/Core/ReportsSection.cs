@@ -6,13 +6,11 @@ namespace Welririx.Core.ConfigurationNew.Derived.Reports
 {
     public enum AdHocReportsReportTypes
     {
-        /// <summary>No (or an unknown) report type configured.</summary>
         None,
         CrystalReport,
         XSLTView
     }
 
-    /// <summary>&lt;Reports AdHocReportsReportType=".." AdHocReportsXslPath=".." .../&gt; as written in web.config.</summary>
     public class ReportsSection : ConfigurationSection
     {
         [ConfigurationProperty("AdHocReportsReportType", DefaultValue = "")]
@@ -46,10 +44,6 @@ namespace Welririx.Core.ConfigurationNew.Derived.Reports
         }
     }
 
-    /// <summary>
-    /// The Reports settings as the module reads them (ServerApplication.ReportsConfig.Config).
-    /// The URL paths (Crystal report, XSL) stay app-relative; the two folders are full paths.
-    /// </summary>
     public class ReportsSettings
     {
         public ReportsSettings()
@@ -80,7 +74,6 @@ namespace Welririx.Core.ConfigurationNew.Derived.Reports
 
         public string ReportFileExportPath { get; set; }
 
-        /// <summary>A name of AdHocReportsReportTypes (any case); missing or unknown -> None.</summary>
         public static AdHocReportsReportTypes ParseType(string text)
         {
             AdHocReportsReportTypes type;

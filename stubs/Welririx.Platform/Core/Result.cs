@@ -13,7 +13,6 @@ namespace Welririx.Core
         CriticalError
     }
 
-    /// <summary>Outcome of an operation; combine with + (the worst severity wins, messages are joined).</summary>
     [Serializable]
     public class Result
     {
@@ -117,7 +116,6 @@ namespace Welririx.Core
         }
     }
 
-    /// <summary>An exception that carries a Result.</summary>
     [Serializable]
     public class ResultException : System.Exception
     {

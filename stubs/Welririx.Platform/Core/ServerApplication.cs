@@ -20,16 +20,12 @@ namespace Welririx.Core
 {
     public static class ServerApplication
     {
-        /// <summary>Session key of the signed-in user name.</summary>
         public const string UserSessionKey = "Welririx.User";
 
-        /// <summary>When set (tests), the user of every call.</summary>
         public static IAccessUser CurrentUserOverride { get; set; }
 
-        /// <summary>When set (tests), returned by ReportsConfig.Config instead of web.config.</summary>
         public static ReportsSettings ReportsConfigOverride { get; set; }
 
-        /// <summary>The session's user (session "Welririx.User", else appSetting "DefaultUser"); null when unknown.</summary>
         public static IAccessUser CurrentUser
         {
             get
@@ -75,7 +71,6 @@ namespace Welririx.Core
             return Welririx.Core.Business.ComponentFactory.Create(className, user);
         }
 
-        /// <summary>Fills the moniker of a table "Owner.Family.CommonID"; fails when MDTABLE does not hold it.</summary>
         public static Result GetMoniker(string moniker, ref Moniker mk)
         {
             string family = Moniker.GetFamilyName(moniker);
@@ -143,7 +138,6 @@ namespace Welririx.Core
             Log(source, severity, code, message);
         }
 
-        /// <summary>Writes to APPLOG; logging never throws.</summary>
         private static void Log(string source, ResultSeverity severity, long code, string message)
         {
             try
@@ -163,7 +157,6 @@ namespace Welririx.Core
             }
         }
 
-        /// <summary>"~/x" -> full path under the web root (or the application base folder when not hosted); other paths as given.</summary>
         public static string MapAppPath(string path)
         {
             if (string.IsNullOrEmpty(path) || !path.StartsWith("~/", StringComparison.Ordinal))
@@ -182,10 +175,8 @@ namespace Welririx.Core
             return System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, relative);
         }
 
-        /// <summary>Strings of the resources embedded in the module assemblies ("&lt;namespace&gt;.resources").</summary>
         public static class Strings
         {
-            /// <summary>The string from the resource named after the applet's namespace, in the applet's assembly; the key when missing.</summary>
             public static string LoadLocalString(string key, object applet)
             {
                 if (applet == null)
@@ -197,7 +188,6 @@ namespace Welririx.Core
                 return text ?? key;
             }
 
-            /// <summary>Searches the loaded assemblies for "&lt;resourceName&gt;.resources"; false (text unchanged) when not found.</summary>
             public static bool LoadStringFromResourceFile(ref string text, string key, string resourceName)
             {
                 foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
@@ -234,10 +224,8 @@ namespace Welririx.Core
             }
         }
 
-        /// <summary>Settings sections of web.config.</summary>
         public static class ConfigContext
         {
-            /// <summary>"Reporting" -> ReportingConfig (null when absent); any other section as System.Configuration gives it.</summary>
             public static object GetConfig(string section)
             {
                 object value = ConfigurationManager.GetSection(section);
@@ -252,7 +240,6 @@ namespace Welririx.Core
 
         public static class ReportsConfig
         {
-            /// <summary>The Reports section (paths mapped), or null when web.config has none.</summary>
             public static ReportsSettings Config
             {
                 get
@@ -269,7 +256,6 @@ namespace Welririx.Core
 
         public static class SysConfig
         {
-            /// <summary>appSetting "GridMaxExportRecords" (default 10000).</summary>
             public static int GridMaxExportRecords
             {
                 get

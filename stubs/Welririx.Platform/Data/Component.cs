@@ -11,10 +11,6 @@ using Welririx.Core.Data.Paging;
 
 namespace Welririx.Core.Business
 {
-    /// <summary>
-    /// A row of Map.Table held as values by property. Key &lt;= 1 or never loaded/saved means new (Update inserts).
-    /// Subclass properties should use Get/Set (not GetProperty/SetProperty, which read the map first).
-    /// </summary>
     public abstract class Component : IComponent, IStateManager
     {
         private const string Source = "Welririx.Core.Business";
@@ -32,7 +28,6 @@ namespace Welririx.Core.Business
 
         protected abstract ComponentMap Map { get; }
 
-        /// <summary>The map of this component (public view of Map).</summary>
         public ComponentMap ComponentMap
         {
             get { return Map; }
@@ -47,7 +42,6 @@ namespace Welririx.Core.Business
             get { return _loaded; }
         }
 
-        /// <summary>True until the component is loaded from or saved to the database.</summary>
         public bool IsNew
         {
             get { return !_persisted; }
@@ -76,7 +70,6 @@ namespace Welririx.Core.Business
             return (T)ValueConverter.To(GetValue(property), typeof(T));
         }
 
-        /// <summary>Sets a value (converted to the mapped type); marks the component dirty when it changes.</summary>
         protected void Set(string property, object value)
         {
             PropertyMap p = Map.Find(property);
@@ -105,7 +98,6 @@ namespace Welririx.Core.Business
             return p.IsKey ? ValueConverter.To(NullDefault.IntDefault, p.Type) : ValueConverter.DefaultOf(p.Type);
         }
 
-        /// <summary>By property name (case-insensitive), "CommonID.Property", or a path "Ref.Property" into a child component.</summary>
         public virtual object GetProperty(string name)
         {
             string path = StripCommonId(name);
@@ -119,7 +111,6 @@ namespace Welririx.Core.Business
             return p != null ? GetValue(p.Property) : Member(path);
         }
 
-        /// <summary>Sets by name like GetProperty; strings are converted to the property's type.</summary>
         public virtual void SetProperty(string name, object value)
         {
             string path = StripCommonId(name);
@@ -172,7 +163,8 @@ namespace Welririx.Core.Business
         {
             try
             {
-                return t.GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                PropertyInfo pi = t.GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                return pi != null && pi.GetIndexParameters().Length == 0 ? pi : null;
             }
             catch (AmbiguousMatchException)
             {
@@ -187,12 +179,10 @@ namespace Welririx.Core.Business
             }
         }
 
-        /// <summary>Hook run before Load(), Add, Update, IsDirty and Clone: copy child components' keys into fk values here.</summary>
         protected virtual void SyncReferences()
         {
         }
 
-        /// <summary>Hook after a row was read (e.g. to keep extra values of joined columns).</summary>
         protected virtual void OnLoaded(DataRow row)
         {
         }
@@ -286,7 +276,6 @@ namespace Welririx.Core.Business
 
         #region load
 
-        /// <summary>Loads the first row matching every property set since Clear(); Result.NoDataFound when none.</summary>
         public virtual Result Load()
         {
             SyncReferences();
@@ -322,7 +311,6 @@ namespace Welririx.Core.Business
             return LoadWhere(Map.Key.Column + " = @p0", PrimaryKey);
         }
 
-        /// <summary>Loads the first row of Map.SelectSql matching a raw condition (columns of the select, values as @p0, @p1 ...).</summary>
         public Result LoadWhere(string sqlWhere, params object[] args)
         {
             return LoadFirst(sqlWhere, null, SqlBuilder.DbArgs(args));
@@ -335,15 +323,21 @@ namespace Welririx.Core.Business
 
         public Result Load(object parent, DBOperativeCollection where, DBOperativeCollection orderBy)
         {
-            List<object> args = new List<object>();
-            string cond = SqlBuilder.Where(Map, where, args);
-            string order = SqlBuilder.OrderBy(Map, orderBy);
-            string extra = SqlBuilder.OrderBy(Map, where);
-            order = order.Length > 0 && extra.Length > 0 ? order + ", " + extra : order + extra;
-            return LoadFirst(cond, order, args);
+            try
+            {
+                List<object> args = new List<object>();
+                string cond = SqlBuilder.Where(Map, where, args);
+                string order = SqlBuilder.OrderBy(Map, orderBy);
+                string extra = SqlBuilder.OrderBy(Map, where);
+                order = order.Length > 0 && extra.Length > 0 ? order + ", " + extra : order + extra;
+                return LoadFirst(cond, order, args);
+            }
+            catch (Exception e)
+            {
+                return Failed(e);
+            }
         }
 
-        /// <summary>Reads the rows one by one and keeps the first for which predicate(this) is true.</summary>
         public Result Load<T>(Func<T, bool> predicate)
         {
             try
@@ -385,7 +379,6 @@ namespace Welririx.Core.Business
             }
         }
 
-        /// <summary>The rows of Map.SelectSql matching the operatives; captions "CommonID.Property" for mapped columns.</summary>
         public DataTablePager Search(DBOperativeCollection where)
         {
             List<object> args = new List<object>();
@@ -425,7 +418,6 @@ namespace Welririx.Core.Business
             return InTransaction(Delete);
         }
 
-        /// <summary>Inserts a new row (the key is assigned by the database).</summary>
         public virtual Result Add(SqliteConnection c, SqliteTransaction t)
         {
             SyncReferences();
@@ -448,7 +440,6 @@ namespace Welririx.Core.Business
             return Result.Success;
         }
 
-        /// <summary>Updates the row; inserts when the key is &lt;= 1 or the component was never loaded or saved.</summary>
         public virtual Result Update(SqliteConnection c, SqliteTransaction t)
         {
             SyncReferences();
@@ -473,7 +464,6 @@ namespace Welririx.Core.Business
             return n > 0 ? Result.Success : Result.NoDataFound;
         }
 
-        /// <summary>Deletes the row; a component never loaded or saved has no row and is left alone.</summary>
         public virtual Result Delete(SqliteConnection c, SqliteTransaction t)
         {
             if (!_persisted)
@@ -526,7 +516,6 @@ namespace Welririx.Core.Business
             }
         }
 
-        /// <summary>Rolls back a pending transaction and restores the values last loaded or saved.</summary>
         public void RollBackTransaction()
         {
             if (_pending != null)
@@ -555,7 +544,6 @@ namespace Welririx.Core.Business
 
         #endregion
 
-        /// <summary>Forgets values, loaded state and the properties set (the key becomes 1).</summary>
         public virtual Result Clear()
         {
             _values.Clear();
@@ -567,16 +555,11 @@ namespace Welririx.Core.Business
             return Result.Success;
         }
 
-        /// <summary>A new component of this class with the constructor's defaults (used by Clone).</summary>
         protected virtual Component NewInstance()
         {
             return (Component)Activator.CreateInstance(GetType(), true);
         }
 
-        /// <summary>
-        /// Copies the values (key reset to 1, not loaded) into copy (made when null) and, for each child rule, the items of the
-        /// child collection property of that name (each cloned likewise). flag is not used.
-        /// </summary>
         public virtual Result Clone(CloningRule rule, ref IComponent copy, bool flag)
         {
             try
@@ -641,7 +624,6 @@ namespace Welririx.Core.Business
         }
     }
 
-    /// <summary>What Clone needs from a child collection.</summary>
     internal interface ICloneTarget
     {
         void ClearItems();

@@ -9,7 +9,6 @@ using Welririx.Core.Data;
 
 namespace Welririx.Core.Business
 {
-    /// <summary>Items of one component class, loaded from the item map's SelectSql; also an IComponent (Load, Delete of all items).</summary>
     public class ComponentCollection<T> : IComponentCollection, IEnumerable<T>, IComponent, IStateManager, ICloneTarget where T : Component
     {
         private readonly List<T> _items = new List<T>();
@@ -53,7 +52,6 @@ namespace Welririx.Core.Business
             get { return _items[i]; }
         }
 
-        /// <summary>The map of the item class.</summary>
         protected ComponentMap ItemMap
         {
             get { return _map ?? (_map = NewItem().ComponentMap); }
@@ -69,7 +67,6 @@ namespace Welririx.Core.Business
             get { return ItemMap.Columns(p => p.IsId); }
         }
 
-        /// <summary>A new item of T with this collection's CurrentUser (not added).</summary>
         public virtual T NewItem()
         {
             T item = (T)Activator.CreateInstance(typeof(T), true);
@@ -127,7 +124,6 @@ namespace Welririx.Core.Business
             }
         }
 
-        /// <summary>Loads the rows of the item SelectSql matching a raw condition (values as @p0, @p1 ...).</summary>
         public Result LoadWhere(string sqlWhere, params object[] args)
         {
             try
@@ -159,13 +155,11 @@ namespace Welririx.Core.Business
 
         #region order
 
-        /// <summary>Sorts the items now and the next loads by a property.</summary>
         public Result SetOrderBy(string property, OrderByDirection dir)
         {
             return SetOrderBy(new object[] { property, dir });
         }
 
-        /// <summary>Pairs of property name and OrderByDirection (a missing direction is Ascending).</summary>
         public Result SetOrderBy(object[] pairs)
         {
             _sort = new List<KeyValuePair<string, OrderByDirection>>();
@@ -214,7 +208,6 @@ namespace Welririx.Core.Business
 
         #region save and state
 
-        /// <summary>Saves (inserts or updates) every new or changed item.</summary>
         public Result Update()
         {
             Result outcome = Result.Success;
@@ -228,7 +221,6 @@ namespace Welririx.Core.Business
             return outcome;
         }
 
-        /// <summary>Saves every new or changed item inside the caller's transaction.</summary>
         public Result Update(SqliteConnection c, SqliteTransaction t)
         {
             Result outcome = Result.Success;
@@ -242,7 +234,6 @@ namespace Welririx.Core.Business
             return outcome;
         }
 
-        /// <summary>Deletes every item's row and empties the collection.</summary>
         public Result Delete()
         {
             Result outcome = Result.Success;

@@ -12,10 +12,6 @@ namespace Welririx.Core.Business
     {
         private static readonly Dictionary<string, Type> Types = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
 
-        /// <summary>
-        /// A component of a class ("Ns.Foo", or "Ns.IFoo" meaning "Ns.Foo") or of a business table moniker "Owner.Family.CommonID";
-        /// null for an unknown name. CurrentUser is set.
-        /// </summary>
         public static IComponent Create(string classNameOrMoniker, IAccessUser user)
         {
             return CreateObject(classNameOrMoniker, user) as IComponent;
@@ -47,7 +43,6 @@ namespace Welririx.Core.Business
             return o;
         }
 
-        /// <summary>The concrete class of a name (an interface "Ns.IFoo" names the class "Ns.Foo").</summary>
         public static Type FindClass(string name)
         {
             lock (Types)

@@ -5,7 +5,6 @@ using Welririx.Core.AccessControl;
 
 namespace Welririx.Core.Business
 {
-    /// <summary>Components by name, in insertion order. Enumerates as an IDictionaryEnumerator (Key = name, Value = component).</summary>
     public class ComponentList : IEnumerable
     {
         private readonly List<string> _names = new List<string>();
@@ -27,7 +26,6 @@ namespace Welririx.Core.Business
             get { return _names.Count; }
         }
 
-        /// <summary>Get: the component or null. Set: adds or replaces.</summary>
         public IComponent this[string name]
         {
             get { return GetByID(name); }

@@ -46,7 +46,6 @@ namespace Welririx.Core.Business
         public string ColumnType;
         public Type Type;
 
-        /// <summary>The metadata column type (VARCHAR, INTEGER, DECIMAL, TIMESTAMP) of a .NET type.</summary>
         public static string ColumnTypeOf(Type t)
         {
             t = Nullable.GetUnderlyingType(t) ?? t;
@@ -65,7 +64,6 @@ namespace Welririx.Core.Business
             return "VARCHAR";
         }
 
-        /// <summary>The .NET type of a metadata column type.</summary>
         public static Type TypeOf(string columnType)
         {
             switch ((columnType ?? "").Trim().ToUpperInvariant())
@@ -93,11 +91,9 @@ namespace Welririx.Core.Business
         public Type Type;
         public bool IsKey;
         public bool IsId;
-        /// <summary>Read from the select (e.g. a joined column), never written.</summary>
         public bool ReadOnly;
     }
 
-    /// <summary>Maps a component's properties to the columns of its table (one map per component class).</summary>
     public class ComponentMap
     {
         public string Product;
@@ -123,7 +119,6 @@ namespace Welririx.Core.Business
             return this;
         }
 
-        /// <summary>A property read from SelectSql (e.g. a joined name) and never written to Table.</summary>
         public ComponentMap AddReadOnly(string property, string column, Type type)
         {
             Properties.Add(new PropertyMap { Property = property, Column = column, Type = type, ReadOnly = true });
@@ -145,7 +140,6 @@ namespace Welririx.Core.Business
             return Properties.Find(p => string.Equals(p.Column, column, StringComparison.OrdinalIgnoreCase));
         }
 
-        /// <summary>The rows the component reads: "SELECT * FROM Table" unless set (e.g. to a join).</summary>
         public virtual string SelectSql
         {
             get { return _selectSql ?? "SELECT * FROM " + Table; }
@@ -166,7 +160,6 @@ namespace Welririx.Core.Business
         }
     }
 
-    /// <summary>Which child collections (by property name) a Clone copies.</summary>
     public class CloningRule
     {
         public string Name;

@@ -35,7 +35,6 @@ namespace Welririx.MetaData
         Result LoadByKey();
     }
 
-    /// <summary>A row of PRODUCTFAMILY (product "MetaData", CommonID "ProductFamily").</summary>
     public class ProductFamily : Component, IProductFamily
     {
         internal static readonly ComponentMap FamilyMap = new ComponentMap("MetaData", "ProductFamily", "PRODUCTFAMILY")
@@ -74,7 +73,6 @@ namespace Welririx.MetaData
             get { return Get<bool>("IsEnhancementFamily"); }
         }
 
-        /// <summary>The family's tables (loaded on first use for the current key).</summary>
         public TableCollection Tables
         {
             get
@@ -98,7 +96,6 @@ namespace Welririx.MetaData
         }
     }
 
-    /// <summary>A row of MDTABLE (product "MetaData", CommonID "Table"); its family's name and owner are joined in.</summary>
     public class Table : Component, ITable
     {
         internal static readonly ComponentMap TableMap = new ComponentMap("MetaData", "Table", "MDTABLE")
@@ -141,7 +138,6 @@ namespace Welririx.MetaData
             get { return Get<string>("DBTable"); }
         }
 
-        /// <summary>The table's family (loaded for a loaded table; before a load it only carries a Name for LoadByName).</summary>
         public IProductFamily ProductFamily
         {
             get
@@ -160,7 +156,6 @@ namespace Welririx.MetaData
             }
         }
 
-        /// <summary>Loads the table by ProductFamily.Name and Name (or CommonID).</summary>
         public Result LoadByName()
         {
             string family = _family != null ? _family.Name : Get<string>("FamilyName");

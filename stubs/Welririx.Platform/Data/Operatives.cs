@@ -31,7 +31,6 @@ namespace Welririx.Core.Data
         Descending
     }
 
-    /// <summary>Base of the query operatives.</summary>
     [Serializable]
     public abstract class DBOperative
     {
@@ -51,7 +50,6 @@ namespace Welririx.Core.Data
         }
     }
 
-    /// <summary>A condition or a sort on a bind path "CommonID.Property[.Property]".</summary>
     [Serializable]
     public class IDOperativeByCommonID : DBOperative
     {
@@ -77,7 +75,6 @@ namespace Welririx.Core.Data
         }
     }
 
-    /// <summary>A bracketed group: its operatives joined by Inner, the group joined to what precedes it by Outer.</summary>
     [Serializable]
     public class IDOpNestCollection : DBOperative
     {

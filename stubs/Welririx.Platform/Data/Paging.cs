@@ -8,6 +8,10 @@ namespace Welririx.Core.Data.Paging
 {
     public class PagerEventArgs : EventArgs
     {
+        public PagerEventArgs()
+        {
+        }
+
         public int Page { get; private set; }
         public int PageSize { get; private set; }
 
@@ -18,7 +22,6 @@ namespace Welririx.Core.Data.Paging
         }
     }
 
-    /// <summary>A result table. All rows stay in the table; GetPage records the page and raises AfterPage.</summary>
     public class DataTablePager : DataTable
     {
         public event EventHandler<PagerEventArgs> AfterPage;
@@ -34,7 +37,6 @@ namespace Welririx.Core.Data.Paging
         public int PageNumber { get; private set; }
         public int PageSize { get; private set; }
 
-        /// <summary>The rows of the current page (this table).</summary>
         public DataTable DataTable
         {
             get { return this; }
@@ -62,7 +64,6 @@ namespace Welririx.Core.Data.Paging
             return new DataTablePager();
         }
 
-        /// <summary>A copy with the same columns, rows and extended properties (of the table and its columns).</summary>
         public new DataTablePager Copy()
         {
             DataTablePager copy = new DataTablePager(TableName);

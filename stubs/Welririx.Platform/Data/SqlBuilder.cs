@@ -9,13 +9,11 @@ namespace Welririx.Core.Data
 {
     public static class SqlBuilder
     {
-        /// <summary>The condition (without "WHERE"; "" when none) of the operatives; values are added to args as @p0, @p1 ...</summary>
         public static string Where(ComponentMap map, DBOperativeCollection ops, List<object> args)
         {
             return ops == null ? "" : Join(map, ops, Concatinator.And, args);
         }
 
-        /// <summary>The sort (without "ORDER BY"; "" when none) of the order-by operatives.</summary>
         public static string OrderBy(ComponentMap map, DBOperativeCollection ops)
         {
             List<string> parts = new List<string>();
@@ -33,7 +31,6 @@ namespace Welririx.Core.Data
             return string.Join(", ", parts);
         }
 
-        /// <summary>SELECT * FROM (map.SelectSql) [WHERE ..] [ORDER BY ..] [LIMIT n]; orderBy is used when the operatives give no sort.</summary>
         public static string Select(ComponentMap map, string where, string orderBy, int limit)
         {
             StringBuilder sql = new StringBuilder("SELECT * FROM (" + map.SelectSql + ")");
@@ -52,7 +49,6 @@ namespace Welririx.Core.Data
             return sql.ToString();
         }
 
-        /// <summary>The column of a bind path: "CommonID.Property" -> its column, "CommonID.RefProperty.Key" -> RefProperty's (fk) column.</summary>
         public static string Column(ComponentMap map, string bindPath)
         {
             string[] parts = (bindPath ?? "").Split('.');
@@ -69,7 +65,6 @@ namespace Welririx.Core.Data
             return p.Column;
         }
 
-        /// <summary>A value as stored: bool 'Y'/'N', enum as int, char as string, DateTime as ISO text.</summary>
         public static object DbValue(object v)
         {
             if (v == null)
@@ -95,7 +90,6 @@ namespace Welririx.Core.Data
             return v;
         }
 
-        /// <summary>Raw arguments as stored (see DbValue).</summary>
         public static List<object> DbArgs(object[] args)
         {
             List<object> list = new List<object>();

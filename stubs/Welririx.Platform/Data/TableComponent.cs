@@ -6,7 +6,6 @@ using Welririx.Core.Data;
 
 namespace Welririx.Core.Business
 {
-    /// <summary>A row of a business table; properties, types, key and id columns come from the metadata.</summary>
     public class TableComponent : Component
     {
         private readonly ComponentMap _map;
@@ -24,10 +23,8 @@ namespace Welririx.Core.Business
             get { return _map; }
         }
 
-        /// <summary>"Owner.Family.CommonID".</summary>
         public string Moniker { get; private set; }
 
-        /// <summary>Every column of the table (Column = db column, Property, ColumnType VARCHAR/INTEGER/DECIMAL/TIMESTAMP, Type).</summary>
         public ColumnInfoList Columns
         {
             get { return _columns; }
@@ -38,7 +35,6 @@ namespace Welririx.Core.Business
             return new TableComponent(Moniker, _map, _columns);
         }
 
-        /// <summary>The component of a moniker "Owner.Family.CommonID" (the family may contain dots); null when no such table.</summary>
         public static TableComponent FromMoniker(string moniker, IAccessUser user)
         {
             int first = moniker.IndexOf('.');

@@ -4,7 +4,6 @@ using System.Globalization;
 
 namespace Welririx.Core.Business
 {
-    /// <summary>Converts database, posted (string) and boxed values to a property's type.</summary>
     public static class ValueConverter
     {
         public static object DefaultOf(Type t)
