@@ -21,19 +21,10 @@ namespace Welririx.Core.Reporting.Tests
         public string WebRoot { get; }
         public string BaseUrl { get; }
 
-        public WebHost() : this(null)
-        {
-        }
-
-        public WebHost(Func<string, string> editWebConfig)
+        public WebHost()
         {
             WebRoot = Path.Combine(Path.GetTempPath(), "adhoc-web-" + Guid.NewGuid().ToString("N"));
             Copy(Path.Combine(Root, "web"), WebRoot);
-            if (editWebConfig != null)
-            {
-                string config = Path.Combine(WebRoot, "web.config");
-                File.WriteAllText(config, editWebConfig(File.ReadAllText(config)));
-            }
             int port = FreePort();
             BaseUrl = "http://127.0.0.1:" + port;
             var info = new ProcessStartInfo("setsid", "bash " + Path.Combine(Root, "scripts", "start.sh"))

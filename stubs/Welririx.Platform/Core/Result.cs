@@ -71,7 +71,7 @@ namespace Welririx.Core
 
         public bool IsSuccess
         {
-            get { return Severity < ResultSeverity.Error; }
+            get { return Severity < ResultSeverity.Warning; }
         }
 
         public bool HasFailed

@@ -22,22 +22,13 @@ namespace Welririx.UI.Web
 		{
 			HttpRequest request = context.Request;
 			string name = request.QueryString["name"] ?? request.Form["name"];
-			string userName = request.QueryString["user"] ?? request.Form["user"];
-			if (string.IsNullOrWhiteSpace(userName))
-			{
-				userName = context.Session[ServerApplication.UserSessionKey] as string;
-			}
-			if (string.IsNullOrWhiteSpace(userName))
-			{
-				userName = ConfigurationManager.AppSettings["DefaultUser"];
-			}
-			IAccessUser user = AccessUser.Load(userName);
+			string userName;
+			IAccessUser user = ChooseUser(context, out userName);
 			if (user == null)
 			{
 				Text(context, 403, "Unknown user '" + userName + "'.");
 				return;
 			}
-			context.Session[ServerApplication.UserSessionKey] = user.UserName;
 			Type type = AppletRuntime.FindAppletType(name);
 			if (type == null)
 			{
@@ -86,6 +77,26 @@ namespace Welririx.UI.Web
 			}
 			state.PendingCommands.Clear();
 			Text(context, outcome.IsSuccess ? 200 : 500, text.ToString());
+		}
+
+		// The sign-in stand-in: the request's user=, else the session's user, else the setting DefaultUser; kept in the session.
+		internal static IAccessUser ChooseUser(HttpContext context, out string userName)
+		{
+			userName = context.Request.QueryString["user"] ?? context.Request.Form["user"];
+			if (string.IsNullOrWhiteSpace(userName))
+			{
+				userName = context.Session[ServerApplication.UserSessionKey] as string;
+			}
+			if (string.IsNullOrWhiteSpace(userName))
+			{
+				userName = ConfigurationManager.AppSettings["DefaultUser"];
+			}
+			IAccessUser user = AccessUser.Load(userName);
+			if (user != null)
+			{
+				context.Session[ServerApplication.UserSessionKey] = user.UserName;
+			}
+			return user;
 		}
 
 		private static void Text(HttpContext context, int status, string text)

@@ -51,6 +51,11 @@ namespace Welririx.UI.Web.Controls
 			_targets.Pop();
 		}
 
+		internal void Report(Result r)
+		{
+			Collect(r);
+		}
+
 		internal void RedirectTo(string url, AppletState target)
 		{
 			_redirect = url;
