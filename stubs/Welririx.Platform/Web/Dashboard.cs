@@ -87,9 +87,10 @@ namespace Welririx.UI.Web
 			return Result.Success;
 		}
 
-		protected void Show(Action<HtmlTextWriter> render)
+		protected void Show(Action<HtmlTextWriter> render, bool first)
 		{
-			((Control)Form ?? this).Controls.Add(new Block(render));
+			Control parent = (Control)Form ?? this;
+			parent.Controls.AddAt(first ? 0 : parent.Controls.Count, new Block(render));
 		}
 
 		protected override void Render(HtmlTextWriter writer)
@@ -159,7 +160,7 @@ namespace Welririx.UI.Web
 					}
 				}
 				w.Write("</div>");
-			});
+			}, true);
 			return outcome;
 		}
 	}
@@ -215,7 +216,7 @@ namespace Welririx.UI.Web
 					w.Write("<li><code>" + Html.Enc(p.Key) + "</code> = <code>" + Html.Enc(ValueFormat.Format(p.Value)) + "</code></li>");
 				}
 				w.Write("</ul><p><a href=\"" + Html.Attr(Absolute(applet.PagePath + "/MyWelririx.aspx?item=" + HttpUtility.UrlEncode(item))) + "\">Show the item</a></p></div>");
-			});
+			}, false);
 			return outcome;
 		}
 	}

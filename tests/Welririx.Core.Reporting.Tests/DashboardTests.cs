@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using Welririx.Core.AccessControl;
+using Welririx.Core.Business;
+using Xunit;
+
+namespace Welririx.Core.Reporting.Tests
+{
+    /// <summary>A report as an item of the dashboard: the item's grid and its preferences, through the host stand-in.</summary>
+    [Collection("web")]
+    public class DashboardTests
+    {
+        private readonly WebHost _host;
+
+        public DashboardTests(WebHost host)
+        {
+            _host = host;
+        }
+
+        private static int Rows(Session page)
+        {
+            return Regex.Matches(page.Html, "<tr data-key=").Count;
+        }
+
+        [Fact]
+        public void TheItemsGridShowsTheReportOfItsPreferenceToWhoMayView()
+        {
+            int key = PrintTests.SaveHighEarners(_host, "Dashboard grid");
+            AccessUser.Load("admin").Preferences.Set("ReportKey:GridItem", key);
+            Session grid = _host.NewSession().Open("/Reporting/MyWelririx.aspx?item=GridItem&user=admin");
+            Assert.Equal(3, Rows(grid));
+            Assert.Contains("Salary title", grid.Html);
+            Assert.Equal(3, Rows(grid.Post(null, "dashboard", "refresh")));
+
+            AdhocReport payroll = Reports.Employees("LastName");
+            payroll.ReportName = "Payroll only";
+            payroll.ReportScope = ReportScope.Public;
+            payroll.ReportCategory.ReportCategoryKey = 3;
+            Assert.True(payroll.SaveReportInternal(new List<IComponent>()).IsSuccess);
+            AccessUser.Load("clerk").Preferences.Set("ReportKey:ClerkItem", payroll.ReportKey);
+            AccessUser.Load("admin").Preferences.Set("ReportKey:ClerkItem", payroll.ReportKey);
+            Assert.Equal(0, Rows(_host.NewSession().Open("/Reporting/MyWelririx.aspx?item=ClerkItem&user=clerk")));
+            Assert.Equal(9, Rows(_host.NewSession().Open("/Reporting/MyWelririx.aspx?item=ClerkItem&user=admin")));
+        }
+
+        [Fact]
+        public void PreferencesPickStoreAndRunAReport()
+        {
+            int key = PrintTests.SaveHighEarners(_host, "Dashboard prefs");
+            Session prefs = _host.NewSession().Open("/Reporting/MyWelririxPrefs.aspx?item=PrefsItem&user=admin");
+            string page = prefs.Url;
+            Assert.Contains("UserControlContainer1_uc_eb_DashboardTitle", prefs.Html);
+
+            prefs.Post("OnSelectAdHocReport").OpenPopup().Post("OnSelectAdHocReport", "sGrid.selected", key.ToString());
+            Assert.Equal(page, prefs.Url);
+            Assert.Contains("value=\"Dashboard prefs\"", prefs.Html);
+
+            prefs.Post(null, "dashboard", "ok");
+            Assert.Equal(key, Converter.CastToInt(AccessUser.Load("admin").Preferences.Get("ReportKey:PrefsItem")));
+            Assert.Equal("Dashboard prefs", AccessUser.Load("admin").Preferences.Get("AdHocReportName:PrefsItem"));
+
+            Session run = prefs.Post("OnRunAdHocReport").OpenPopup();
+            Assert.Contains("AdhocReporting.aspx", run.Url);
+            Assert.Contains("Fors", run.Html);
+        }
+    }
+}
