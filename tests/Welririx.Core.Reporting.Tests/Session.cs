@@ -90,6 +90,33 @@ namespace Welririx.Core.Reporting.Tests
             return m.Groups[1].Value;
         }
 
+        /// <summary>The value of the input named name.</summary>
+        public string Value(string name)
+        {
+            Match m = Regex.Match(Html, "name=\"" + Regex.Escape(name) + "\"[^>]* value=\"([^\"]*)\"");
+            Assert(m.Success, "no input " + name + " in\n" + Html);
+            return WebUtility.HtmlDecode(m.Groups[1].Value);
+        }
+
+        /// <summary>The rows of the grid whose client id ends with id, as "key|cell|cell..." (an editor gives its value or selection).</summary>
+        public List<string> Rows(string id)
+        {
+            Match grid = Regex.Match(Html, "<div class=\"grid\" id=\"[^\"]*" + Regex.Escape(id) + "\">(.*?)</table>", RegexOptions.Singleline);
+            Assert(grid.Success, "no grid " + id + " in\n" + Html);
+            return Regex.Matches(grid.Groups[1].Value, "<tr[^>]* data-key=\"([^\"]*)\">(.*?)</tr>", RegexOptions.Singleline).Cast<Match>()
+                .Select(row =>
+                {
+                    List<string> cells = Regex.Matches(row.Groups[2].Value, "<td>(.*?)</td>", RegexOptions.Singleline).Cast<Match>().Select(td => Cell(td.Groups[1].Value)).ToList();
+                    return WebUtility.HtmlDecode(row.Groups[1].Value + string.Concat(cells.Skip(1).Take(cells.Count - 2).Select(c => "|" + c)));
+                }).ToList();
+        }
+
+        private static string Cell(string html)
+        {
+            Match m = Regex.Match(html, "<option selected=\"selected\">([^<]*)|type=\"text\"[^>]* value=\"([^\"]*)\"|type=\"checkbox\"[^>]* (checked)");
+            return m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Success ? "Y" : Regex.Replace(html, "<[^>]+>", "");
+        }
+
         private string Block(string cssClass)
         {
             return string.Join("\n", Regex.Matches(Html, "class=\"" + cssClass + "\"[^>]*>(.*?)</(?:pre|div)>", RegexOptions.Singleline)

@@ -96,13 +96,13 @@ namespace Welririx.Core
             }
             Result worst = b.Severity > a.Severity ? b : a;
             List<string> messages = new List<string>();
-            if (!string.IsNullOrEmpty(a.Message))
+            foreach (Result r in new[] { a, b })
             {
-                messages.Add(a.Message);
-            }
-            if (!string.IsNullOrEmpty(b.Message))
-            {
-                messages.Add(b.Message);
+                // an informative message (e.g. "No data found.") is not shown beside a warning or an error
+                if (!string.IsNullOrEmpty(r.Message) && (r.Severity >= ResultSeverity.Warning || worst.Severity < ResultSeverity.Warning))
+                {
+                    messages.Add(r.Message);
+                }
             }
             Result combined = new Result(worst.Code, worst.Severity, string.Join("\n", messages));
             combined.Source = worst.Source;

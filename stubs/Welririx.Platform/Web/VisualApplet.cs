@@ -422,10 +422,13 @@ namespace Welririx.UI.Web
 			{
 				return AppletRuntime.Error("FillTab: no tab pane or tab page given.");
 			}
+			string filled;
+			bool same = tab != null && _state.Containers.TryGetValue(tabKey, out filled) && filled == url;
 			_state.Containers[tabKey] = url;
 			_state.SelectedTabs[paneKey] = tab != null ? tab.ID : tabId;
 			_state.ControlValues.Set(paneKey, tab != null ? tab.Text : tabId);
-			return Fill(tab, url);
+			// a tab shown again keeps its content (and what its containers hold)
+			return same ? Result.Success : Fill(tab, url);
 		}
 
 		public Result SwapView(string containerId, string url)

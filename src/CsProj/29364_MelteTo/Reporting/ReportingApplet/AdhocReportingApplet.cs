@@ -3229,7 +3229,7 @@ namespace Welririx.Core.Reporting
 						filter.FilterOrder = collection.Count;
 						if(collection.Count > 1)
 						{
-							if( i > 1)
+							if( i > 0)
 							{
 								if( ((IAdhocReportFilter)collection[i-1]).Concatinator == Concatinator.None)
 								{
