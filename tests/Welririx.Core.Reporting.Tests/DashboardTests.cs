@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Welririx.Core.AccessControl;
-using Welririx.Core.Business;
 using Xunit;
 
 namespace Welririx.Core.Reporting.Tests
@@ -25,28 +23,24 @@ namespace Welririx.Core.Reporting.Tests
         [Fact]
         public void TheItemsGridShowsTheReportOfItsPreferenceToWhoMayView()
         {
-            int key = PrintTests.SaveHighEarners(_host, "Dashboard grid");
+            int key = ScreenTests.Seed(_host, "admin", "Dashboard grid");
             AccessUser.Load("admin").Preferences.Set("ReportKey:GridItem", key);
             Session grid = _host.NewSession().Open("/Reporting/MyWelririx.aspx?item=GridItem&user=admin");
             Assert.Equal(3, Rows(grid));
             Assert.Contains("Salary title", grid.Html);
             Assert.Equal(3, Rows(grid.Post(null, "dashboard", "refresh")));
 
-            AdhocReport payroll = Reports.Employees("LastName");
-            payroll.ReportName = "Payroll only";
-            payroll.ReportScope = ReportScope.Public;
-            payroll.ReportCategory.ReportCategoryKey = 3;
-            Assert.True(payroll.SaveReportInternal(new List<IComponent>()).IsSuccess);
-            AccessUser.Load("clerk").Preferences.Set("ReportKey:ClerkItem", payroll.ReportKey);
-            AccessUser.Load("admin").Preferences.Set("ReportKey:ClerkItem", payroll.ReportKey);
+            int payroll = ScreenTests.Seed(_host, "admin", "Payroll only", 3);
+            AccessUser.Load("clerk").Preferences.Set("ReportKey:ClerkItem", payroll);
+            AccessUser.Load("admin").Preferences.Set("ReportKey:ClerkItem", payroll);
             Assert.Equal(0, Rows(_host.NewSession().Open("/Reporting/MyWelririx.aspx?item=ClerkItem&user=clerk")));
-            Assert.Equal(9, Rows(_host.NewSession().Open("/Reporting/MyWelririx.aspx?item=ClerkItem&user=admin")));
+            Assert.Equal(3, Rows(_host.NewSession().Open("/Reporting/MyWelririx.aspx?item=ClerkItem&user=admin")));
         }
 
         [Fact]
         public void PreferencesPickStoreAndRunAReport()
         {
-            int key = PrintTests.SaveHighEarners(_host, "Dashboard prefs");
+            int key = ScreenTests.Seed(_host, "admin", "Dashboard prefs");
             Session prefs = _host.NewSession().Open("/Reporting/MyWelririxPrefs.aspx?item=PrefsItem&user=admin");
             string page = prefs.Url;
             Assert.Contains("UserControlContainer1_uc_eb_DashboardTitle", prefs.Html);

@@ -1,9 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
-using Welririx.Core.Business;
 using Xunit;
 
 namespace Welririx.Core.Reporting.Tests
@@ -18,19 +16,6 @@ namespace Welririx.Core.Reporting.Tests
         public PrintTests(WebHost host)
         {
             _host = host;
-        }
-
-        /// <summary>Saves admin's private report of the employees earning more than 60000 in the web root's database.</summary>
-        internal static int SaveHighEarners(WebHost host, string name)
-        {
-            host.NewSession().Launch(Applet, "admin");
-            Reports.UseDatabase(Path.Combine(host.WebRoot, "App_Data", "welririx.db"));
-            AdhocReport report = Reports.Employees("LastName", "Salary");
-            report.ReportName = name;
-            Reports.Filter(report, "Salary", AdhocCondition.GreaterThan, "60000");
-            Assert.True(report.SaveReportInternal(new List<IComponent>()).IsSuccess);
-            ServerApplication.CurrentUserOverride = null;
-            return report.ReportKey;
         }
 
         /// <summary>Opens the report, which runs it, and prints the run.</summary>
@@ -65,7 +50,7 @@ namespace Welririx.Core.Reporting.Tests
         [Fact]
         public void XsltPrintShowsTheRunAsHtmlUntilItsFileIsGone()
         {
-            Session print = RunAndPrint(SaveHighEarners(_host, "Print as HTML")).OpenPopup();
+            Session print = RunAndPrint(ScreenTests.Seed(_host, "admin", "Print as HTML")).OpenPopup();
             Assert.Contains("Print as HTML", print.Html);
             Assert.Contains("admin", print.Html);
             Assert.Contains("Salary title", print.Html);
@@ -82,7 +67,7 @@ namespace Welririx.Core.Reporting.Tests
         [Fact]
         public void CrystalPrintShowsTheRunsRowsUnderTheirTitles()
         {
-            int key = SaveHighEarners(_host, "Print with Crystal");
+            int key = ScreenTests.Seed(_host, "admin", "Print with Crystal");
             WithReports("<Reports AdHocReportsReportType=\"CrystalReport\" AdHocReportsCrystalReportPath=\"/Reporting/AdhocReport.rpt\" />", () =>
             {
                 Session print = RunAndPrint(key).OpenPopup();
@@ -113,7 +98,7 @@ namespace Welririx.Core.Reporting.Tests
         [InlineData(Crystal + " AdHocReportsCrystalReportPath=\"/Reporting/None.rpt\" />", "(Reports setting AdHocReportsCrystalReportPath) was not found")]
         public void PrintWarnsOfEachWrongOrMissingSetting(string reports, string warning)
         {
-            int key = SaveHighEarners(_host, "Print settings " + Guid.NewGuid().ToString("N"));
+            int key = ScreenTests.Seed(_host, "admin", "Print settings " + Guid.NewGuid().ToString("N"));
             WithReports(reports, () => Assert.Contains(warning, RunAndPrint(key).Messages));
         }
     }
