@@ -326,10 +326,8 @@ namespace Welririx.Core.Business
             try
             {
                 List<object> args = new List<object>();
-                string cond = SqlBuilder.Where(Map, where, args);
-                string order = SqlBuilder.OrderBy(Map, orderBy);
-                string extra = SqlBuilder.OrderBy(Map, where);
-                order = order.Length > 0 && extra.Length > 0 ? order + ", " + extra : order + extra;
+                string order;
+                string cond = SqlBuilder.Clauses(Map, where, orderBy, args, out order);
                 return LoadFirst(cond, order, args);
             }
             catch (Exception e)

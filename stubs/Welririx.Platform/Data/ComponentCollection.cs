@@ -112,10 +112,8 @@ namespace Welririx.Core.Business
             try
             {
                 List<object> args = new List<object>();
-                string cond = SqlBuilder.Where(ItemMap, where, args);
-                string order = SqlBuilder.OrderBy(ItemMap, orderBy);
-                string extra = SqlBuilder.OrderBy(ItemMap, where);
-                order = order.Length > 0 && extra.Length > 0 ? order + ", " + extra : order + extra;
+                string order;
+                string cond = SqlBuilder.Clauses(ItemMap, where, orderBy, args, out order);
                 return Fill(cond, order, args);
             }
             catch (Exception e)

@@ -14,6 +14,16 @@ namespace Welririx.Core.Data
             return ops == null ? "" : Join(map, ops, Concatinator.And, args);
         }
 
+        // the condition of "where" and the sort of "orderBy" followed by the order-by operatives among "where"
+        public static string Clauses(ComponentMap map, DBOperativeCollection where, DBOperativeCollection orderBy, List<object> args, out string order)
+        {
+            string cond = Where(map, where, args);
+            order = OrderBy(map, orderBy);
+            string extra = OrderBy(map, where);
+            order = order.Length > 0 && extra.Length > 0 ? order + ", " + extra : order + extra;
+            return cond;
+        }
+
         public static string OrderBy(ComponentMap map, DBOperativeCollection ops)
         {
             List<string> parts = new List<string>();

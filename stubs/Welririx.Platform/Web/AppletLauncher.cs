@@ -37,18 +37,7 @@ namespace Welririx.UI.Web
 			}
 			object[] args = (request.QueryString.GetValues("arg") ?? request.Form.GetValues("arg") ?? new string[0]).Cast<object>().ToArray();
 			AppletState state = new AppletState(type.FullName, user.UserName);
-			Result outcome;
-			try
-			{
-				VisualApplet applet = AppletRuntime.Instantiate(state, null);
-				applet.Start();
-				outcome = AppletRuntime.CallInitView(applet, args);
-				applet.DoSave();
-			}
-			catch (Exception ex)
-			{
-				outcome = AppletRuntime.Error(ex.InnerException ?? ex);
-			}
+			Result outcome = AppletRuntime.Launch(state, null, args);
 			string view = state.CurrentView;
 			if (view != null && outcome.IsSuccess)
 			{

@@ -71,6 +71,22 @@ namespace Welririx.UI.Web
 			return applet;
 		}
 
+		public static Result Launch(AppletState state, Controls.Page page, object[] args)
+		{
+			try
+			{
+				VisualApplet applet = Instantiate(state, page);
+				applet.Start();
+				Result outcome = CallInitView(applet, args);
+				applet.DoSave();
+				return outcome;
+			}
+			catch (Exception ex)
+			{
+				return Error(ex.InnerException ?? ex);
+			}
+		}
+
 		public static Result CallInitView(VisualApplet applet, object[] args)
 		{
 			string problem = ".";

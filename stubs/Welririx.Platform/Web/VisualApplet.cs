@@ -557,19 +557,7 @@ namespace Welririx.UI.Web
 			child.ParentId = InstanceId;
 			child.ParentCallback = onClose != null ? onClose.Method.Name : null;
 			child.ParentSourceId = _context.SourceID;
-			Result outcome;
-			try
-			{
-				VisualApplet applet = AppletRuntime.Instantiate(child, _page);
-				applet.Start();
-				outcome = AppletRuntime.CallInitView(applet, args);
-				applet.DoSave();
-			}
-			catch (Exception ex)
-			{
-				outcome = AppletRuntime.Error(ex);
-			}
-			return outcome;
+			return AppletRuntime.Launch(child, _page, args);
 		}
 
 		public Result SystemPopupSearch(string componentClass, string bind)
