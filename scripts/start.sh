@@ -40,5 +40,16 @@ nginx -c "$run/nginx.conf" &
 ngx=$!
 stop() { kill "$ngx" "$fcgi" 2>/dev/null || true; wait 2>/dev/null || true; rm -rf "$run"; }
 trap stop EXIT INT TERM
+# the first request creates the database (App_Data/welririx.db) from App_Data/schema/ when it is missing
+for _ in $(seq 1 100); do
+    status=""
+    if { exec 3<>"/dev/tcp/127.0.0.1/$port"; } 2>/dev/null; then
+        printf 'GET /Applet.aspx HTTP/1.0\r\nHost: 127.0.0.1\r\n\r\n' >&3
+        read -r _ status _ <&3 || true
+        exec 3>&-
+    fi
+    [ -n "$status" ] && [ "$status" != 502 ] && break
+    sleep 0.2
+done
 echo "Ad Hoc Reporting on http://127.0.0.1:$port/Applet.aspx?name=Welririx.Core.Reporting.AdhocReportingApplet"
 wait
