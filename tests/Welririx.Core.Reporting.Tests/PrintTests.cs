@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Xunit;
 
 namespace Welririx.Core.Reporting.Tests
@@ -18,39 +17,27 @@ namespace Welririx.Core.Reporting.Tests
             _host = host;
         }
 
-        /// <summary>Opens the report, which runs it, and prints the run.</summary>
-        private Session RunAndPrint(int key)
+        /// <summary>Saves a report in the host's database, opens it (which runs it) and prints the run.</summary>
+        private static Session RunAndPrint(WebHost host, string name)
         {
-            return _host.NewSession().Launch(Applet, "admin", key, true).Post("OnPrintReport");
+            int key = ScreenTests.Seed(host, "admin", name);
+            return host.NewSession().Launch(Applet, "admin", key, true).Post("OnPrintReport");
         }
 
-        /// <summary>Runs the test with another Reports element in web.config ("" leaves the section out).</summary>
-        private void WithReports(string reports, Action test)
+        /// <summary>A web root of its own whose web.config has another Reports element ("" leaves the section out).</summary>
+        private static WebHost WithReports(string reports)
         {
-            string file = Path.Combine(_host.WebRoot, "web.config");
-            string config = File.ReadAllText(file);
-            string changed = Regex.Replace(config, "<Reports [^>]*/>", reports);
-            if (reports.Length == 0)
+            return new WebHost(config =>
             {
-                changed = Regex.Replace(changed, "<section name=\"Reports\"[^>]*/>", "");
-            }
-            try
-            {
-                File.WriteAllText(file, changed);
-                Thread.Sleep(1500);
-                test();
-            }
-            finally
-            {
-                File.WriteAllText(file, config);
-                Thread.Sleep(1500);
-            }
+                config = Regex.Replace(config, "<Reports [^>]*/>", reports);
+                return reports.Length > 0 ? config : Regex.Replace(config, "<section name=\"Reports\"[^>]*/>", "");
+            });
         }
 
         [Fact]
         public void XsltPrintShowsTheRunAsHtmlUntilItsFileIsGone()
         {
-            Session print = RunAndPrint(ScreenTests.Seed(_host, "admin", "Print as HTML")).OpenPopup();
+            Session print = RunAndPrint(_host, "Print as HTML").OpenPopup();
             Assert.Contains("Print as HTML", print.Html);
             Assert.Contains("admin", print.Html);
             Assert.Contains("Salary title", print.Html);
@@ -67,10 +54,9 @@ namespace Welririx.Core.Reporting.Tests
         [Fact]
         public void CrystalPrintShowsTheRunsRowsUnderTheirTitles()
         {
-            int key = ScreenTests.Seed(_host, "admin", "Print with Crystal");
-            WithReports("<Reports AdHocReportsReportType=\"CrystalReport\" AdHocReportsCrystalReportPath=\"/Reporting/AdhocReport.rpt\" />", () =>
+            using (WebHost host = WithReports("<Reports AdHocReportsReportType=\"CrystalReport\" AdHocReportsCrystalReportPath=\"/Reporting/AdhocReport.rpt\" />"))
             {
-                Session print = RunAndPrint(key).OpenPopup();
+                Session print = RunAndPrint(host, "Print with Crystal").OpenPopup();
                 Assert.Contains("PrintReport.aspx", print.Url);
                 Assert.Contains("Print with Crystal", print.Html);
                 Assert.Contains("LastName title", print.Html);
@@ -79,7 +65,7 @@ namespace Welririx.Core.Reporting.Tests
 
                 print.Post(null, "__EVENTTARGET", "", "hdnSessKey", "unknown");
                 Assert.Contains("Report document missing from session", print.Html);
-            });
+            }
         }
 
         private const string Xsl = " AdHocReportsXslPath=\"/Reporting/AdhocReport.xsl\"";
@@ -98,8 +84,10 @@ namespace Welririx.Core.Reporting.Tests
         [InlineData(Crystal + " AdHocReportsCrystalReportPath=\"/Reporting/None.rpt\" />", "(Reports setting AdHocReportsCrystalReportPath) was not found")]
         public void PrintWarnsOfEachWrongOrMissingSetting(string reports, string warning)
         {
-            int key = ScreenTests.Seed(_host, "admin", "Print settings " + Guid.NewGuid().ToString("N"));
-            WithReports(reports, () => Assert.Contains(warning, RunAndPrint(key).Messages));
+            using (WebHost host = WithReports(reports))
+            {
+                Assert.Contains(warning, RunAndPrint(host, "Print settings").Messages);
+            }
         }
     }
 }

@@ -21,10 +21,20 @@ namespace Welririx.Core.Reporting.Tests
         public string WebRoot { get; }
         public string BaseUrl { get; }
 
-        public WebHost()
+        public WebHost() : this(null)
+        {
+        }
+
+        /// <summary>A web root whose web.config is changed by editWebConfig.</summary>
+        internal WebHost(Func<string, string> editWebConfig)
         {
             WebRoot = Path.Combine(Path.GetTempPath(), "adhoc-web-" + Guid.NewGuid().ToString("N"));
             Copy(Path.Combine(Root, "web"), WebRoot);
+            if (editWebConfig != null)
+            {
+                string config = Path.Combine(WebRoot, "web.config");
+                File.WriteAllText(config, editWebConfig(File.ReadAllText(config)));
+            }
             int port = FreePort();
             BaseUrl = "http://127.0.0.1:" + port;
             var info = new ProcessStartInfo("setsid", "bash " + Path.Combine(Root, "scripts", "start.sh"))
