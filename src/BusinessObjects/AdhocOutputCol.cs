@@ -65,14 +65,11 @@ namespace Welririx.Core.Reporting
 	}
 
 	/// <summary>The output columns of a report, in DisplayOrder.</summary>
-	public class AdhocOutputColCollection : ComponentCollection<AdhocOutputCol>, IAdhocOutputColCollection
+	public class AdhocOutputColCollection : ReportChildren<AdhocOutputCol>, IAdhocOutputColCollection
 	{
-		public AdhocOutputColCollection()
+		public AdhocOutputColCollection() : base("DisplayOrder")
 		{
-			SetOrderBy("DisplayOrder", OrderByDirection.Ascending);
 		}
-
-		internal AdhocReport Report { get; set; }
 
 		IAdhocOutputCol IAdhocOutputColCollection.this[int index]
 		{
@@ -82,12 +79,6 @@ namespace Welririx.Core.Reporting
 		Result IAdhocOutputColCollection.Add(IAdhocOutputCol column)
 		{
 			return Add((AdhocOutputCol)column);
-		}
-
-		/// <summary>The saved output columns of the report.</summary>
-		public Result Load()
-		{
-			return LoadWhere("RPTKEY = @p0", Report != null ? Report.ReportKey : 0);
 		}
 
 		/// <summary>Whether the report table's ID column (MDCOLUMN.ISID) is one of the columns.</summary>

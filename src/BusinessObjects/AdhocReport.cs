@@ -142,38 +142,23 @@ namespace Welririx.Core.Reporting
 
 		internal AdhocReportFilterCollection Filters
 		{
-			get
-			{
-				if (_filters == null)
-				{
-					_filters = new AdhocReportFilterCollection();
-					_filters.CurrentUser = CurrentUser;
-					_filters.Report = this;
-					if (!IsNew && ReportKey > 1)
-					{
-						_filters.Load();
-					}
-				}
-				return _filters;
-			}
+			get { return Children(ref _filters); }
 		}
 
 		internal AdhocOutputColCollection Columns
 		{
-			get
+			get { return Children(ref _columns); }
+		}
+
+		/// <summary>A child collection of the report, made and (for a saved report) loaded when first asked for.</summary>
+		private T Children<T>(ref T children) where T : class, IReportChildren, new()
+		{
+			if (children == null)
 			{
-				if (_columns == null)
-				{
-					_columns = new AdhocOutputColCollection();
-					_columns.CurrentUser = CurrentUser;
-					_columns.Report = this;
-					if (!IsNew && ReportKey > 1)
-					{
-						_columns.Load();
-					}
-				}
-				return _columns;
+				children = new T();
+				children.Attach(this);
 			}
+			return children;
 		}
 
 		/// <summary>The generic component of the report table (its map and columns); null without a known table.</summary>
@@ -761,6 +746,38 @@ namespace Welririx.Core.Reporting
 			}
 			IAccessUser user = CurrentUser ?? ServerApplication.CurrentUser;
 			return LoadWhere("RPTPUBLIC = @p0 AND RPTADDEDBY = @p1 COLLATE NOCASE", (int)ReportScope.Private, user != null ? user.UserName : "");
+		}
+	}
+
+	/// <summary>The filters or output columns of one report (rows of RPTKEY), in their order property.</summary>
+	internal interface IReportChildren
+	{
+		void Attach(AdhocReport report);
+	}
+
+	public abstract class ReportChildren<T> : ComponentCollection<T>, IReportChildren where T : Component
+	{
+		protected ReportChildren(string orderProperty)
+		{
+			SetOrderBy(orderProperty, OrderByDirection.Ascending);
+		}
+
+		internal AdhocReport Report { get; private set; }
+
+		void IReportChildren.Attach(AdhocReport report)
+		{
+			CurrentUser = report.CurrentUser;
+			Report = report;
+			if (!report.IsNew && report.ReportKey > 1)
+			{
+				Load();
+			}
+		}
+
+		/// <summary>The saved rows of the report.</summary>
+		public Result Load()
+		{
+			return LoadWhere("RPTKEY = @p0", Report != null ? Report.ReportKey : 0);
 		}
 	}
 }

@@ -270,14 +270,11 @@ namespace Welririx.Core.Reporting
 	}
 
 	/// <summary>The filters of a report, in FilterOrder.</summary>
-	public class AdhocReportFilterCollection : ComponentCollection<AdhocReportFilter>, IAdhocReportFilterCollection
+	public class AdhocReportFilterCollection : ReportChildren<AdhocReportFilter>, IAdhocReportFilterCollection
 	{
-		public AdhocReportFilterCollection()
+		public AdhocReportFilterCollection() : base("FilterOrder")
 		{
-			SetOrderBy("FilterOrder", OrderByDirection.Ascending);
 		}
-
-		internal AdhocReport Report { get; set; }
 
 		IAdhocReportFilter IAdhocReportFilterCollection.this[int index]
 		{
@@ -287,12 +284,6 @@ namespace Welririx.Core.Reporting
 		Result IAdhocReportFilterCollection.Add(IAdhocReportFilter filter)
 		{
 			return Add((AdhocReportFilter)filter);
-		}
-
-		/// <summary>The saved filters of the report.</summary>
-		public Result Load()
-		{
-			return LoadWhere("RPTKEY = @p0", Report != null ? Report.ReportKey : 0);
 		}
 	}
 
