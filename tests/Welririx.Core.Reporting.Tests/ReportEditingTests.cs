@@ -129,6 +129,17 @@ namespace Welririx.Core.Reporting.Tests
         }
 
         [Fact]
+        public void RunAgainShowsOnlyTheColumnsLeft()
+        {
+            Session s = Admin().Post("OnNodeSelected", Tree, Mine(Seed(_host, "admin", "Run twice"))).Post("OnRunReport");
+            string lastName = s.Post("Rule_TabSwapReport", "source", "tpMain", "arg", "tpReport").Rows(O)[0].Split('|')[0];
+            s.Post("OnRunReport", O + ".delete", lastName);
+            Assert.Equal(new[] { "61500.5|61500.5", "70250|70250", "66000|66000" }, s.Rows("gridResult"));
+            Assert.DoesNotContain("LastName title", s.Html);
+            Assert.DoesNotContain("LastName title", s.Post("OnPrintReport").OpenPopup().Html);
+        }
+
+        [Fact]
         public void ShowQueryShowsTheReportsSql()
         {
             int key = Seed(_host, "admin", "Query me");

@@ -47,9 +47,20 @@ namespace Welririx.Core.Reporting.Tests
             info.EnvironmentVariables["ADHOC_PORT"] = port.ToString();
             info.EnvironmentVariables["ADHOC_FCGI_PORT"] = FreePort().ToString();
             _process = Process.Start(info);
+            var serving = new ManualResetEventSlim();
+            _process.OutputDataReceived += (sender, e) =>
+            {
+                if (e.Data != null && e.Data.StartsWith("Ad Hoc Reporting on"))
+                {
+                    serving.Set();
+                }
+            };
             _process.BeginOutputReadLine();
             _process.BeginErrorReadLine();
-            WaitForPort(port);
+            if (!serving.Wait(TimeSpan.FromMinutes(3)))
+            {
+                throw new TimeoutException("web root did not start on port " + port);
+            }
         }
 
         public Session NewSession()
@@ -68,26 +79,6 @@ namespace Welririx.Core.Reporting.Tests
             catch (Exception)
             {
             }
-        }
-
-        private static void WaitForPort(int port)
-        {
-            DateTime until = DateTime.Now.AddSeconds(60);
-            while (DateTime.Now < until)
-            {
-                try
-                {
-                    using (var client = new TcpClient("127.0.0.1", port))
-                    {
-                        return;
-                    }
-                }
-                catch (SocketException)
-                {
-                    Thread.Sleep(250);
-                }
-            }
-            throw new TimeoutException("web root did not start on port " + port);
         }
 
         private static int FreePort()

@@ -423,11 +423,11 @@ namespace Welririx.UI.Web
 				return AppletRuntime.Error("FillTab: no tab pane or tab page given.");
 			}
 			string filled;
-			bool same = tab != null && _state.Containers.TryGetValue(tabKey, out filled) && filled == url;
+			bool same = tab != null && _context.SourceID == paneKey && _state.Containers.TryGetValue(tabKey, out filled) && filled == url;
 			_state.Containers[tabKey] = url;
 			_state.SelectedTabs[paneKey] = tab != null ? tab.ID : tabId;
 			_state.ControlValues.Set(paneKey, tab != null ? tab.Text : tabId);
-			// a tab shown again keeps its content (and what its containers hold)
+			// a tab shown again by its own tab keeps its content (and what its containers hold); a rule's fill starts anew
 			return same ? Result.Success : Fill(tab, url);
 		}
 
