@@ -84,7 +84,7 @@ namespace Welririx.Core.Reporting
 			get
 			{
 				string moniker = (TableMoniker ?? "").Trim();
-				if (Table != null)
+				if (Table != null && _tableName.Length > 0)
 				{
 					return _tableName + " (" + _table.ComponentMap.CommonID + ")";
 				}

@@ -9,7 +9,7 @@ namespace Welririx.Core.Reporting
 {
 	/// <summary>
 	/// A category of public reports (table ADHOCREPORTCATEGORY). Row 1 is the top level: no name, its own parent.
-	/// Setting ReportCategoryKey makes CategoryName and Parent follow that key (read when first asked for).
+	/// Setting ReportCategoryKey makes CategoryName and Parent follow that key (read when first asked for or renamed).
 	/// </summary>
 	public class AdhocReportCategory : Component, IAdhocReportCategory
 	{
@@ -51,7 +51,7 @@ namespace Welririx.Core.Reporting
 			}
 			set
 			{
-				_keyChanged = false;
+				LoadChangedKey();
 				Set("CategoryName", value);
 			}
 		}

@@ -110,8 +110,8 @@ namespace Welririx.Core.Reporting
 			}
 			AdhocCondition cond = Condition;
 			bool allowed = AdhocTypes.IsText(type)
-				? cond < AdhocCondition.IsMultipleOf || cond == AdhocCondition.None
-				: cond < AdhocCondition.IsBetween || cond > AdhocCondition.DaysBeyond || cond == AdhocCondition.None;
+				? cond < AdhocCondition.IsMultipleOf && cond != AdhocCondition.DaysBeyond || cond == AdhocCondition.None
+				: cond <= AdhocCondition.IsBetween || cond >= AdhocCondition.DaysBeyond || cond == AdhocCondition.None;
 			if (!allowed || (type == AdhocTypes.Timestamp && cond == AdhocCondition.IsMultipleOf))
 			{
 				string text = ServerApplication.EnumerationsConfig.GetEnumerationUtil(typeof(AdhocCondition)).GetDisplayText(cond);

@@ -18,8 +18,8 @@ namespace Welririx.Core.Reporting
 
 	/// <summary>
 	/// The condition of a report filter (stored as its number). The order is the one FilterConditionType relies on:
-	/// text columns get the values before IsMultipleOf, numeric and TIMESTAMP columns the values before IsBetween and
-	/// after DaysBeyond; None (no condition chosen) is offered to both.
+	/// text columns get the values before IsMultipleOf but DaysBeyond, numeric and TIMESTAMP columns the values up to
+	/// IsBetween and from DaysBeyond; None (no condition chosen) is offered to both.
 	/// Values: IsBetween takes two values separated by a comma ("a,b"); DaysBeyond and IsMultipleOf a whole number;
 	/// IsEmpty, IsNotEmpty and None no value.
 	/// </summary>
@@ -31,15 +31,18 @@ namespace Welririx.Core.Reporting
 		[Description("is not equal to")]
 		NotEqualTo,
 
-		// text only
 		[Description("is between (a,b)")]
 		IsBetween,
+
+		// text only
 		[Description("starts with")]
 		StartsWith,
 		[Description("contains")]
 		Contains,
 		[Description("ends with")]
 		EndsWith,
+
+		// numbers and dates
 		[Description("is more than N days after today")]
 		DaysBeyond,
 

@@ -6,7 +6,7 @@ using CrystalDecisions.Shared;
 
 namespace CrystalDecisions.CrystalReports.Engine
 {
-    public class ReportDocument
+    public class ReportDocument : IDisposable
     {
         private readonly PrintOptions printOptions = new PrintOptions();
         private ParameterFields parameterFields = new ParameterFields();
@@ -64,6 +64,17 @@ namespace CrystalDecisions.CrystalReports.Engine
             }
             field.CurrentValues.Clear();
             field.CurrentValues.Add(value);
+        }
+
+        public void Close()
+        {
+            parameterFields = new ParameterFields();
+            dataSource = null;
+        }
+
+        public void Dispose()
+        {
+            Close();
         }
     }
 

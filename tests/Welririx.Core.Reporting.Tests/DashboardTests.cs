@@ -44,6 +44,7 @@ namespace Welririx.Core.Reporting.Tests
             Session prefs = _host.NewSession().Open("/Reporting/MyWelririxPrefs.aspx?item=PrefsItem&user=admin");
             string page = prefs.Url;
             Assert.Contains("UserControlContainer1_uc_eb_DashboardTitle", prefs.Html);
+            _host.NewSession().Open("/Reporting/MyWelririxPrefs.aspx?item=OtherItem&user=clerk");
 
             prefs.Post("OnSelectAdHocReport").OpenPopup().Post("OnSelectAdHocReport", "sGrid.selected", key.ToString());
             Assert.Equal(page, prefs.Url);

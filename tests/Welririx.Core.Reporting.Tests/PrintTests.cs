@@ -49,6 +49,7 @@ namespace Welririx.Core.Reporting.Tests
                 File.Delete(file);
             }
             Assert.Contains("temporary file was deleted", print.Open(print.Url).Html);
+            Assert.DoesNotContain("<configuration>", print.Open("/Reporting/PrintHTMLAdhocReport.aspx?HTMLFilePath=" + Uri.EscapeDataString(Path.Combine(_host.WebRoot, "web.config"))).Html);
         }
 
         [Fact]

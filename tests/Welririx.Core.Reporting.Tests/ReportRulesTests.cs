@@ -103,6 +103,29 @@ namespace Welririx.Core.Reporting.Tests
             filter.PropertyValue = "1";
             filter.Condition = AdhocCondition.StartsWith;
             Assert.True(filter.CheckColumnType().Severity >= ResultSeverity.Warning);
+            filter.Condition = AdhocCondition.IsBetween;
+            Assert.True(filter.CheckColumnType().IsSuccess);
+            filter.Condition = AdhocCondition.DaysBeyond;
+            filter.ColumnType = "TIMESTAMP";
+            Assert.True(filter.CheckColumnType().IsSuccess);
+            filter.ColumnType = "VARCHAR";
+            Assert.True(filter.CheckColumnType().Severity >= ResultSeverity.Warning);
+        }
+
+        [Fact]
+        public void RenamingACategoryByItsKeyKeepsItsRowAndParent()
+        {
+            AdhocReportCategory child = Reports.New<AdhocReportCategory>();
+            child.CategoryName = "Child";
+            child.Parent.ReportCategoryKey = 2;
+            Assert.True(child.Add().IsSuccess);
+
+            AdhocReportCategory renamed = Reports.New<AdhocReportCategory>();
+            renamed.ReportCategoryKey = child.ReportCategoryKey;
+            renamed.CategoryName = "Renamed";
+            Assert.True(renamed.Update().IsSuccess);
+            Assert.Equal(2L, Db.Scalar("SELECT CATPARENTKEY FROM ADHOCREPORTCATEGORY WHERE CATNAME = 'Renamed' AND CATKEY = @p0", child.ReportCategoryKey));
+            Assert.Equal(4L, Db.Scalar("SELECT COUNT(*) FROM ADHOCREPORTCATEGORY"));
         }
 
         [Fact]

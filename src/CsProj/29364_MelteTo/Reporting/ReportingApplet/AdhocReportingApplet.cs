@@ -348,22 +348,26 @@ namespace Welririx.Core.Reporting
             {
                 XmlDocument doc = new XmlDocument();
 
-                XmlTextReader reader = new XmlTextReader(reportDataFile);
-                reader.DtdProcessing = DtdProcessing.Prohibit;
-                doc.Load(reader);
+                using (XmlTextReader reader = new XmlTextReader(reportDataFile))
+                {
+                    reader.DtdProcessing = DtdProcessing.Prohibit;
+                    doc.Load(reader);
 
-                //Transform the file.
-                XslCompiledTransform myXslTrans = new XslCompiledTransform();
+                    //Transform the file.
+                    XslCompiledTransform myXslTrans = new XslCompiledTransform();
 
-                string myXslFile = HttpContext.Current.Server.MapPath(Welririx.Core.Web.HttpUtility.UrlCombine(HttpContext.Current.Request.ApplicationPath, ServerApplication.ReportsConfig.Config.AdHocReportsXslPath));
-                myXslTrans.Load(myXslFile);
-                FileStream fileStreamReportOutput = new FileStream(reportOutputFile, FileMode.Create);
-                myXslTrans.Transform(doc, null, fileStreamReportOutput);
+                    string myXslFile = HttpContext.Current.Server.MapPath(Welririx.Core.Web.HttpUtility.UrlCombine(HttpContext.Current.Request.ApplicationPath, ServerApplication.ReportsConfig.Config.AdHocReportsXslPath));
+                    myXslTrans.Load(myXslFile);
+                    using (FileStream fileStreamReportOutput = new FileStream(reportOutputFile, FileMode.Create))
+                    {
+                        myXslTrans.Transform(doc, null, fileStreamReportOutput);
 
-                fileStreamReportOutput.Close();
+                        fileStreamReportOutput.Close();
+                    }
 
-                reader.Close();
-                doc = null;
+                    reader.Close();
+                    doc = null;
+                }
             }
             catch (Exception ex)
             {
@@ -618,7 +622,7 @@ namespace Welririx.Core.Reporting
                 if (report.ReportScope == ReportScope.Public)
                 {
                     cat.PrimaryKey = report.ReportCategory.ReportCategoryKey;
-                    outcome = cat.Load();
+                    outcome += cat.Load();
 
                     reportCatKey = cat.Parent.ReportCategoryKey;
 
@@ -2924,7 +2928,7 @@ namespace Welririx.Core.Reporting
 					Page.AddCommand(cmdClearDDB);
 					foreach(AdhocCondition cond in enumUtil)
 					{
-						if( cond < AdhocCondition.IsMultipleOf || cond == AdhocCondition.None)
+						if( cond < AdhocCondition.IsMultipleOf && cond != AdhocCondition.DaysBeyond || cond == AdhocCondition.None)
 						{
 							cmdDDS = new CmdAddDropDownSelection(controlId, enumUtil.GetDisplayText(cond), cond.ToString());
 							Page.AddCommand(cmdDDS);
@@ -2941,7 +2945,7 @@ namespace Welririx.Core.Reporting
 					Page.AddCommand(cmdClearDDB);
 					foreach(AdhocCondition cond in enumUtil)
 					{
-						if( cond < AdhocCondition.IsBetween || cond > AdhocCondition.DaysBeyond || cond == AdhocCondition.None)
+						if( cond <= AdhocCondition.IsBetween || cond >= AdhocCondition.DaysBeyond || cond == AdhocCondition.None)
 						{
 							cmdDDS = new CmdAddDropDownSelection(controlId, enumUtil.GetDisplayText(cond), cond.ToString());
 							Page.AddCommand(cmdDDS);

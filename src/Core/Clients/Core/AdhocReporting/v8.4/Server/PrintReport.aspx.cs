@@ -61,6 +61,12 @@ namespace Welririx.Core.Reporting
                         hdnSessKey.Value = Request.QueryString["sesRptDocKey"].ToString();
                     }
                     InitializeReportDocument(dtResult, out rptDocument);
+                    ReportDocument previousDocument = Session[hdnSessKey.Value] as ReportDocument;
+                    if (previousDocument != null)
+                    {
+                        previousDocument.Close();
+                        previousDocument.Dispose();
+                    }
                     Session[hdnSessKey.Value] = rptDocument;
                     #endregion
                 }
@@ -156,6 +162,8 @@ namespace Welririx.Core.Reporting
             catch (Exception ex)
             {
                 ServerApplication.LogEntry("PrintReport.InitializeReportDocument", new Result("PrintReport.InitializeReportDocument", 0, ResultSeverity.CriticalError, ex));
+                oReport.Close();
+                oReport.Dispose();
                 throw;
             }
         }

@@ -18,9 +18,9 @@ namespace Welririx.Core.Reporting
     public class MyWelririx_OpenAdhocReportApplet : ContainedVisualApplet, IMyWelririxPreferenceApplet
     {
         private const string _curComp = "AdhocReport";
-        public static string OpenAdHocReport = "";
-        public static string configName = "";
-        public static string ReportKey = "";
+        public string OpenAdHocReport = "";
+        public string configName = "";
+        public string ReportKey = "";
 
         private const string MyAdHocReport = "eb_AdHocReportName";
         private const string AdHocReportKey = "eb_AdHocReportKey";
@@ -86,6 +86,12 @@ namespace Welririx.Core.Reporting
         protected override Result RetrieveStateSettings()
         {
             _config = (MyWelririxItemUserConfig)GetStateValue("dashboardConfig");
+            if (_config != null)
+            {
+                configName = _config.ConfigName;
+                OpenAdHocReport = "AdHocReportName:" + configName;
+                ReportKey = "ReportKey:" + configName;
+            }
             _tempPreferences = GetStateValue<Dictionary<string, object>>("temppref");
             return base.RetrieveStateSettings();
         }
@@ -142,8 +148,8 @@ namespace Welririx.Core.Reporting
             {
                 IAdhocReport rep = base.NewComponent<IAdhocReport>();
                 rep.ReportKey = Converter.CastToInt(parameters[0]);
-                rep.LoadByKey();
-                if (result.IsSuccess)
+                result += rep.LoadByKey();
+                if (result.IsSuccess && result != Result.NoDataFound)
                 {
                     string decoratedOpenAdHocReport = GetDecoratedName(MyAdHocReport);
                     string decoratedRptKey = GetDecoratedName(AdHocReportKey);                    
@@ -169,7 +175,8 @@ namespace Welririx.Core.Reporting
             IAdhocReport rep = base.NewComponent<IAdhocReport>();            
             result = rep.Load<IAdhocReport>(x => x.ReportKey == rptKey); 
 
-            result += CallChildApplet("Welririx.Core.Reporting.AdhocReportingApplet", null, new object[] { rep.ReportKey, true});
+            if (result.IsSuccess && result != Result.NoDataFound)
+                result += CallChildApplet("Welririx.Core.Reporting.AdhocReportingApplet", null, new object[] { rep.ReportKey, true});
 
             return result;
         }

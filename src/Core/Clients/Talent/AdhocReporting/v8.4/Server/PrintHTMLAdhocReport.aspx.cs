@@ -26,7 +26,7 @@ namespace Welririx.Core.Reporting
 
                 if (Request["HTMLFilePath"] != null)
                 {
-                   filePath = Request["HTMLFilepath"];
+                   filePath = System.IO.Path.Combine(ServerApplication.ReportsConfig.Config.AdHocReportsXslTemporaryPath, System.IO.Path.GetFileName(Request["HTMLFilepath"]));
                 }
 
                 if (!String.IsNullOrWhiteSpace(filePath))
