@@ -2225,7 +2225,7 @@ namespace Welririx.Core.Reporting
         private bool CategoryHasChildNodes(int nodeKey, bool checkChildReports)
         {
             // return whether it has child nodes 
-            bool hpn = false;
+            bool hasChildNodes = false;
             IAdhocReportCategoryCollection reportCategories = (IAdhocReportCategoryCollection)ServerApplication.NewComponent(_categoryCompCollMoniker, CurrentUser);
             if (reportCategories == null)
             {
@@ -2244,13 +2244,13 @@ namespace Welririx.Core.Reporting
                     //only add child category if the user has the access right
                     if (this.CurrentUser.HasAccess(GetAccessRight(cat, AN_ViewCateogory)))
                     {
-                        hpn = true;
+                        hasChildNodes = true;
                         break;
                     }
                 }
             }
 
-            if(!hpn)
+            if(!hasChildNodes)
             {
             	if(checkChildReports)
             	{
@@ -2270,7 +2270,7 @@ namespace Welririx.Core.Reporting
                         {
 							if(this.CurrentUser.HasAccess(GetAccessRight(report.ReportCategory, AN_ViewReport)))
 							{
-								hpn = true;
+								hasChildNodes = true;
 								break;
 							}
                         }
@@ -2278,7 +2278,7 @@ namespace Welririx.Core.Reporting
 				}
             }
 			
-            return hpn;
+            return hasChildNodes;
         }
 		
 		private bool HasAddPublicReportAcc()
@@ -2769,23 +2769,23 @@ namespace Welririx.Core.Reporting
 
 		private int ExtractKey( string nodeId, KeyType nodeType )
 		{
-			int colonIndex = 1;
+			int key = 1;
 			string pattern = @"\(\s*(?<val>[^\)]+)\s*\)";
 			//	See if this leaf is right
 			MatchCollection mc = Regex.Matches(nodeId, pattern);
 			switch(nodeType)
 			{
 				case KeyType.Primary:
-				    Int32.TryParse(mc[0].Groups["val"].Value, out colonIndex);
+				    Int32.TryParse(mc[0].Groups["val"].Value, out key);
 				    break;
 				case KeyType.FkCategory:
 					if( mc.Count > 1 )
 					{
-						Int32.TryParse(mc[1].Groups["val"].Value, out colonIndex);
+						Int32.TryParse(mc[1].Groups["val"].Value, out key);
 					}
 				    break;
 			}
-			return colonIndex;
+			return key;
 		}
 	
 		private Result ValidateBeforeSave()
@@ -2861,8 +2861,8 @@ namespace Welririx.Core.Reporting
 			if(id != null && id.Length > 0)
 			{
 				string[] decoratorAr = {_typeDecorator};
-				string[] changes = id.Split(decoratorAr, StringSplitOptions.None);
-				result = changes[index];
+				string[] parts = id.Split(decoratorAr, StringSplitOptions.None);
+				result = parts[index];
 			}
 			return result;
 		}

@@ -368,8 +368,8 @@ namespace Welririx.Core.Reporting
                 if (!nodeExists)
                 {
                     string nodeID = ProductFamilyNodePrefix + productFamily.PrimaryKey;
-                    TreeNodeWeb tn_954 = ConstructProductFamilyNode(nodeID, productFamilyName);
-                    tn_prodFam.Children.Add(tn_954);
+                    TreeNodeWeb tn_pf = ConstructProductFamilyNode(nodeID, productFamilyName);
+                    tn_prodFam.Children.Add(tn_pf);
                 }
             }
 
