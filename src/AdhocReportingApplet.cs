@@ -930,9 +930,9 @@ namespace Welririx.Core.Reporting
                                     }
                                 }
 
-                                outcome = (collection.Add(criteria));
+                                outcome = collection.Add(criteria);
                                 //To add multiple selections to the collection
-                                collection.AutoPage = (false);
+                                collection.AutoPage = false;
 
                                 if (outcome.IsSuccess && _propType != null && !_propType.ContainsKey(criteria.PropertyName))
                                 {
@@ -977,9 +977,9 @@ namespace Welririx.Core.Reporting
                                 column.DisplayOrder = collection.Count + 1;
                                 column.ReportOutputColKey = column.DisplayOrder + 1;
 
-                                outcome = (collection.Add(column));
+                                outcome = collection.Add(column);
                                 //To add multiple selections to the collection
-                                collection.AutoPage = (false);
+                                collection.AutoPage = false;
 
                                 if (outcome.HasFailed)
                                 {
@@ -1059,7 +1059,7 @@ namespace Welririx.Core.Reporting
 			IAdhocReportFilter filter = null;
 			for (int i = 0; i < collection.Count; i++)
 			{
-				IAdhocReportFilter temp = collection[i] as IAdhocReportFilter;
+				IAdhocReportFilter temp = collection[i];
 				if (temp.ReportFilterKey == key)
 				{
 					filter = temp;
@@ -1302,8 +1302,8 @@ namespace Welririx.Core.Reporting
                             IComponent idObj = ServerApplication.NewComponent(report.TableMoniker, this.CurrentUser);
 
                           
-                            idObj.CollectionMaxRecords =(0);
-                            idObj.CollectionAutoPage = (false);
+                            idObj.CollectionMaxRecords = 0;
+                            idObj.CollectionAutoPage = false;
                             if (assoc != null)
                             {
                                 if (idObj.KeyColumns.Count > 0 || idObj.IDColumns.Count > 0)
@@ -1324,10 +1324,10 @@ namespace Welririx.Core.Reporting
                                         DataColumn resultCol = result.Tables[0].Columns[i];
                                         GridColumn gridCol = new GridColumn();
                                         j = keyColumnAdded ? (i > 0 ? i - 1 : i) : i;
-                                        gridCol.DisplayName = ((IAdhocOutputCol)report.ReportColumns[j]).DisplayName;
+                                        gridCol.DisplayName = report.ReportColumns[j].DisplayName;
                                         resultCol.ExtendedProperties.Add("DisplayName", gridCol.DisplayName);
-                                        gridCol.ID = (resultCol.ColumnName);
-                                        gridCol.Bind = (resultCol.Caption);
+                                        gridCol.ID = resultCol.ColumnName;
+                                        gridCol.Bind = resultCol.Caption;
                                         double ctrlWidth = (grid.Width.Value / report.ReportColumns.Count);
                                         gridCol.Width = new Unit((ctrlWidth > 125) ? ctrlWidth : 125);
 
@@ -1496,8 +1496,8 @@ namespace Welririx.Core.Reporting
 
 			IAdhocReport report =(IAdhocReport)ServerApplication.NewComponent(_adhocRptCompMoniker, CurrentUser);
 			
-        	report.CollectionMaxRecords =(0);
-        	report.CollectionAutoPage = (false);
+        	report.CollectionMaxRecords = 0;
+        	report.CollectionAutoPage = false;
 			report.ReportScope = ReportScope.Private;
 			CompList[_currentComp] = report;
 
@@ -1520,13 +1520,13 @@ namespace Welririx.Core.Reporting
 			if( ts.ActionNodeId.StartsWith(_categoryNodeId) )
 			{
 				report.ReportCategory.ReportCategoryKey = ExtractKey(ts.ActionNodeId, KeyType.Primary);
-				outcome = outcome + ((IAdhocReportCategory)report.ReportCategory).LoadByKey();
+				outcome = outcome + report.ReportCategory.LoadByKey();
 			}
 			
 			if(outcome.IsSuccess)
 			{
 				report.ReportScope = ReportScope.Public;
-				CompList[_currentComp] = report as IComponent;
+				CompList[_currentComp] = report;
 
 				outcome = outcome + LoadCriteriaPane();
 				outcome = outcome + Page.AddCommand(new CmdSetControlAttribute(_ebCategoryClientId, "Visible", true));
@@ -1545,14 +1545,14 @@ namespace Welririx.Core.Reporting
 			Result outcome = Result.Success;
 			IAdhocReport report = (IAdhocReport)CompList.GetByID(_currentComp);
 			IComponent cloneNewComp = ServerApplication.NewComponent(_adhocRptCompMoniker, CurrentUser);
-			cloneNewComp.CollectionAutoPage = (false);
-			cloneNewComp.CollectionMaxRecords = (0);
+			cloneNewComp.CollectionAutoPage = false;
+			cloneNewComp.CollectionMaxRecords = 0;
             if (report != null)
 			{
 				TreeSelectionState ts = (GetControlValue(_rptTreeClientId) as TreeSelectionState);
 				int nodeKey = ExtractKey(ts.ActionNodeId, KeyType.Primary);
-				report.ReportColumns.AutoPage = (false);
-                report.ReportColumns.MaxRecords = (0);
+				report.ReportColumns.AutoPage = false;
+                report.ReportColumns.MaxRecords = 0;
 
 				if(report.ReportKey != nodeKey)
 				{
@@ -1571,7 +1571,7 @@ namespace Welririx.Core.Reporting
 					((IAdhocReport)cloneNewComp).ReportCategory = null;
 					((IAdhocReport)cloneNewComp).ReportScope = ReportScope.Private;
 					DisablePaging((IAdhocReport)cloneNewComp);
-                    CompList[_currentComp] = (cloneNewComp as IAdhocReport);
+                    CompList[_currentComp] = cloneNewComp;
 
 					outcome = outcome + LoadCriteriaPane();
 					Page.AddCommand(new CmdSetControlAttribute(_ebCategoryClientId, "Visible", false));
@@ -1585,8 +1585,8 @@ namespace Welririx.Core.Reporting
 			Result outcome = Result.Success;
 			IAdhocReport report = (IAdhocReport)CompList.GetByID(_currentComp);
 			IComponent cloneNewComp = ServerApplication.NewComponent(_adhocRptCompMoniker, CurrentUser);
-			cloneNewComp.CollectionMaxRecords =(0);
-			cloneNewComp.CollectionAutoPage = (false);
+			cloneNewComp.CollectionMaxRecords = 0;
+			cloneNewComp.CollectionAutoPage = false;
 
 			if(report != null)
 			{
@@ -1608,7 +1608,7 @@ namespace Welririx.Core.Reporting
 					//set scope
 					((IAdhocReport)cloneNewComp).ReportScope = ReportScope.Public;
 					this.DisablePaging((IAdhocReport)cloneNewComp);
-                    CompList[_currentComp] = (cloneNewComp as IAdhocReport);
+                    CompList[_currentComp] = cloneNewComp;
 
 					outcome = outcome + LoadCriteriaPane();
 					outcome = outcome + Page.AddCommand(new CmdSetControlAttribute(_ebCategoryClientId, "Visible", true));
@@ -1725,8 +1725,8 @@ namespace Welririx.Core.Reporting
 					cat = (IAdhocReportCategory)ServerApplication.NewComponent(_categoryCompMoniker, this.CurrentUser);
 					if(cat != null)
 					{
-						cat.CollectionAutoPage = (false);
-						cat.CollectionMaxRecords = (0);
+						cat.CollectionAutoPage = false;
+						cat.CollectionMaxRecords = 0;
 						CompList.Add(cat, _categoryComp);
 					}
 				}
@@ -1751,8 +1751,8 @@ namespace Welririx.Core.Reporting
 				string newText = (string)GetControlValue("ebCatName");
 				if(cat != null)
 				{
-                	cat.CollectionMaxRecords =(0);
-					cat.CollectionAutoPage = (false);
+                	cat.CollectionMaxRecords = 0;
+					cat.CollectionAutoPage = false;
 					cat.CategoryName = newText.Trim();
                     outcome = cat.Load();
 
@@ -1833,8 +1833,8 @@ namespace Welririx.Core.Reporting
 				else
 				{
 					cat = (IAdhocReportCategory)ServerApplication.NewComponent(_categoryCompMoniker, CurrentUser);
-					cat.CollectionAutoPage = (false);
-					cat.CollectionMaxRecords = (0);
+					cat.CollectionAutoPage = false;
+					cat.CollectionMaxRecords = 0;
 					CompList.Add(cat, _categoryComp);
 				}
 
@@ -2083,8 +2083,8 @@ namespace Welririx.Core.Reporting
 				{
 					return new Result( "Adhoc Reporting", -1, ResultSeverity.Error, "Failed to create AdhocReportCollection component.");
 				}
-				reportCollection.CollectionAutoPage = (false);
-				reportCollection.CollectionMaxRecords = (0);
+				reportCollection.CollectionAutoPage = false;
+				reportCollection.CollectionMaxRecords = 0;
 
 				ReportScope reportScope = ReportScope.Public;
 				if (nodeID.StartsWith(_privateRptNodeId))
@@ -2100,7 +2100,7 @@ namespace Welririx.Core.Reporting
 					foreach (IAdhocReport report in reportCollection)
 					{
 						//	  check access right
-						if (outcome.IsSuccess && this.CurrentUser.HasAccess((GetAccessRight(report.ReportCategory, AN_ViewReport))))
+						if (outcome.IsSuccess && this.CurrentUser.HasAccess(GetAccessRight(report.ReportCategory, AN_ViewReport)))
 						{
 						
 						  string reportNodeId = ConstructNodeId(nodeID, report.ReportKey, categoryKey);
@@ -2123,7 +2123,7 @@ namespace Welririx.Core.Reporting
 						  CmdAddTreeContextMenuCommands cmdAddContextMenuCommand = new CmdAddTreeContextMenuCommands(_rptTreeClientId, reportNodeId, true, commands);
 						  
 						  TreeNodeWeb node = new TreeNodeWeb(reportNodeId, report.ReportName);
-						  node.MightHaveChildren = (false);
+						  node.MightHaveChildren = false;
 						  node.IconUrl = "none";
 						  Page.AddCommand(new CmdAddTreeNode(_rptTreeClientId, nodeID, node, true));
                           Page.AddCommand(cmdAddContextMenuCommand);
@@ -2154,8 +2154,8 @@ namespace Welririx.Core.Reporting
 					return outcome;
 				}
 
-                reportCategories.CollectionAutoPage = (false);
-                reportCategories.CollectionMaxRecords = (0);
+                reportCategories.CollectionAutoPage = false;
+                reportCategories.CollectionMaxRecords = 0;
 				reportCategories.Parent = key;
 
 				outcome = reportCategories.Load();
@@ -2177,7 +2177,7 @@ namespace Welririx.Core.Reporting
 							    childId = ConstructNodeId(_categoryNodeId, cat.ReportCategoryKey, 1);
 
 							    TreeNodeWeb node = new TreeNodeWeb(childId, cat.CategoryName);
-							    node.IsSortedByText = (true);
+							    node.IsSortedByText = true;
 							    node.IconUrl = "none";
 								
 							    Page.AddCommand( new CmdAddTreeNode(treeClientId, nodeID, node, true) );
@@ -2231,9 +2231,9 @@ namespace Welririx.Core.Reporting
             {
                 throw new Exception("Failed to create AdhocReportCategoryCollection component.");
             }
-			reportCategories.CollectionMaxRecords =(0);
-			reportCategories.CollectionAutoPage = (false);
-            reportCategories.Parent = (nodeKey);
+			reportCategories.CollectionMaxRecords = 0;
+			reportCategories.CollectionAutoPage = false;
+            reportCategories.Parent = nodeKey;
 
             Result outcome = reportCategories.Load();
 
@@ -2259,9 +2259,9 @@ namespace Welririx.Core.Reporting
                     {
                         throw new Exception("Failed to create ReportTypeCollection component.");
                     }
-					reportTypes.CollectionMaxRecords =(0);
-					reportTypes.CollectionAutoPage = (false);
-                    reportTypes.ReportCategory = (nodeKey);
+					reportTypes.CollectionMaxRecords = 0;
+					reportTypes.CollectionAutoPage = false;
+                    reportTypes.ReportCategory = nodeKey;
 	
 					outcome = reportTypes.Load();
                     if (outcome.IsSuccess && outcome != Result.NoDataFound)
@@ -2286,8 +2286,8 @@ namespace Welririx.Core.Reporting
 			Result outcome = Result.Success;
 			bool accessRight = false;
 			IAdhocReportCategoryCollection catCol = (IAdhocReportCategoryCollection)ServerApplication.NewComponent(_categoryCompCollMoniker, this.CurrentUser);
-			catCol.CollectionAutoPage = (false);
-            catCol.CollectionMaxRecords = (0);
+			catCol.CollectionAutoPage = false;
+            catCol.CollectionMaxRecords = 0;
             outcome = catCol.Load();
             if (outcome.IsSuccess && outcome != Result.NoDataFound)
             {
@@ -2312,8 +2312,8 @@ namespace Welririx.Core.Reporting
 			Result outcome = Result.Success;
 			//first get clone of object
 			copyComp = ServerApplication.NewComponent(_adhocRptCompMoniker, CurrentUser);
-			copyComp.CollectionAutoPage = (false);
-			copyComp.CollectionMaxRecords = (0);
+			copyComp.CollectionAutoPage = false;
+			copyComp.CollectionMaxRecords = 0;
 				
 			//construct cloning rule to clone parent and its children
 			CloningRule reportRules = new CloningRule(_currentComp);
@@ -2582,8 +2582,8 @@ namespace Welririx.Core.Reporting
 			    string idProperty = "";
                 IComponent idObj =  ServerApplication.NewComponent(report.TableMoniker, this.CurrentUser);
                 
-                idObj.CollectionMaxRecords =(0);
-                idObj.CollectionAutoPage = (false);
+                idObj.CollectionMaxRecords = 0;
+                idObj.CollectionAutoPage = false;
 			    if(assoc != null)
 			    {
 					
@@ -2609,10 +2609,10 @@ namespace Welririx.Core.Reporting
                             DataColumn resultCol = dsResult.Tables[0].Columns[i];
                             GridColumn gridCol = new GridColumn();
 							j = isKeyColumnAdded ? (i > 0 ? i-1 : i ) : i; 
-							gridCol.DisplayName = ((IAdhocOutputCol)report.ReportColumns[j]).DisplayName;
+							gridCol.DisplayName = report.ReportColumns[j].DisplayName;
 							resultCol.ExtendedProperties.Add("DisplayName", gridCol.DisplayName);
-							gridCol.ID = (resultCol.ColumnName);
-							gridCol.Bind = ((DataColumn)resultCol).Caption;
+							gridCol.ID = resultCol.ColumnName;
+							gridCol.Bind = resultCol.Caption;
 							
 							//decide widths so that columns use whole grid
 							double ctrlWidth = (grid.Width.Value / report.ReportColumns.Count);
@@ -2659,8 +2659,8 @@ namespace Welririx.Core.Reporting
 			//check for enum properties
 			IAdhocReport report = this.CompList[_currentComp] as IAdhocReport;
 			IComponent temp = ServerApplication.NewComponent(report.TableMoniker, CurrentUser);
-			temp.CollectionAutoPage = (false);
-			temp.CollectionMaxRecords = (0);
+			temp.CollectionAutoPage = false;
+			temp.CollectionMaxRecords = 0;
 			Dictionary<string, Type> objectMap = new Dictionary<string, Type>();
 			int columns = dataTable.Columns.Count;
 
@@ -2839,10 +2839,10 @@ namespace Welririx.Core.Reporting
 			IAdhocReport report = (IAdhocReport)ServerApplication.NewComponent(_adhocRptCompMoniker, CurrentUser);
 			if( report != null )
 			{
-				report.CollectionMaxRecords =(0);
-				report.CollectionAutoPage = (false);
+				report.CollectionMaxRecords = 0;
+				report.CollectionAutoPage = false;
 		   		report.ReportName = reportName.Trim();
-		   		report.ReportCategory.ReportCategoryKey = (catKey);
+		   		report.ReportCategory.ReportCategoryKey = catKey;
 		   		outcome = report.Load();
 		            
 		        if(outcome.IsSuccess && outcome != Result.NoDataFound)
@@ -2993,9 +2993,9 @@ namespace Welririx.Core.Reporting
 			{
 				//load report object from tree key
 				IAdhocReport report = (IAdhocReport)ServerApplication.NewComponent(_adhocRptCompMoniker, CurrentUser);
-				report.CollectionAutoPage = (false);
-				report.CollectionMaxRecords = (0);
-				report.ReportKey = (ExtractKey(nodeId, KeyType.Primary));
+				report.CollectionAutoPage = false;
+				report.CollectionMaxRecords = 0;
+				report.ReportKey = ExtractKey(nodeId, KeyType.Primary);
 				outcome = outcome + report.LoadByKey();
 				SetOrderByForCollection(report);
 				this.DisablePaging(report);
@@ -3005,7 +3005,7 @@ namespace Welririx.Core.Reporting
                 
 				if(outcome.IsSuccess)
 				{
-					CompList[_currentComp] = report as IComponent;
+					CompList[_currentComp] = report;
                             
 					outcome = outcome + LoadCriteriaPane();
 					//show move report link if report is public
@@ -3039,8 +3039,8 @@ namespace Welririx.Core.Reporting
 					if(filterGrid != null)
 					{
 						filterGrid.EditAccessID = updateAccess;
-						filterGrid.AddAccessID = (updateAccess);
-						filterGrid.DeleteAccessID = (updateAccess);
+						filterGrid.AddAccessID = updateAccess;
+						filterGrid.DeleteAccessID = updateAccess;
 						if(!hasAccessRight)
 						{
 						    filterGrid.OrderIndexColumn = "";
@@ -3051,8 +3051,8 @@ namespace Welririx.Core.Reporting
 					if (opGrid != null)
 					{
 						opGrid.EditAccessID = updateAccess;
-						opGrid.AddAccessID = (updateAccess);
-						opGrid.DeleteAccessID = (updateAccess);
+						opGrid.AddAccessID = updateAccess;
+						opGrid.DeleteAccessID = updateAccess;
 						if(!hasAccessRight)
 						{
 						    opGrid.OrderIndexColumn = "";
@@ -3061,21 +3061,21 @@ namespace Welririx.Core.Reporting
 					EditBox eb = (EditBox)this.FindControl(_ebRptNameID);
 					if(eb != null)
 					{
-						eb.Enabled = (hasAccessRight);
+						eb.Enabled = hasAccessRight;
 					}
 					
 					eb = (EditBox)this.FindControl(_ebTableNameID);
 					if(eb != null)
 					{
-						eb.EditAccessId  = (updateAccess);
-						eb.HasPopupButton = (hasAccessRight);
+						eb.EditAccessId  = updateAccess;
+						eb.HasPopupButton = hasAccessRight;
 					}
 					
 					eb = (EditBox)this.FindControl(_ebCategoryId);
 					if(eb != null)
 					{
-						eb.EditAccessId  = (updateAccess);
-						eb.HasPopupButton = (hasAccessRight);
+						eb.EditAccessId  = updateAccess;
+						eb.HasPopupButton = hasAccessRight;
 					}
 					
 					Welririx.UI.Web.Controls.Label lb = (Welririx.UI.Web.Controls.Label)this.FindControl(_lblMultiSelectID);
@@ -3227,7 +3227,7 @@ namespace Welririx.Core.Reporting
 				
 				for ( int i = 0; i < collection.Count; i++ )
 				{
-					IAdhocReportFilter filter = (IAdhocReportFilter)collection[i];
+					IAdhocReportFilter filter = collection[i];
 					if (filter.FilterOrder == 0)
 					{
 						filter.FilterOrder = collection.Count;
@@ -3235,9 +3235,9 @@ namespace Welririx.Core.Reporting
 						{
 							if( i > 0)
 							{
-								if( ((IAdhocReportFilter)collection[i-1]).Concatinator == Concatinator.None)
+								if( collection[i-1].Concatinator == Concatinator.None)
 								{
-									((IAdhocReportFilter)collection[i-1]).Concatinator = Concatinator.And;
+									collection[i-1].Concatinator = Concatinator.And;
 								}
 							}
 						}
@@ -3352,7 +3352,7 @@ namespace Welririx.Core.Reporting
 			{
 			    if (column.ReportOutputColKey < 2)
 				{
-				    column.ReportOutputColKey = (id);
+				    column.ReportOutputColKey = id;
 				    id++;
 				}
 			}
@@ -3363,10 +3363,10 @@ namespace Welririx.Core.Reporting
 			id = LargestPK(collection) + 1;
 			for ( int i = 0; i < collection.Count; i++ )
 			{
-				IAdhocReportFilter filter = (IAdhocReportFilter)collection[i];
+				IAdhocReportFilter filter = collection[i];
 				if (filter.ReportFilterKey < 2)
 				{
-				    filter.ReportFilterKey = (id);
+				    filter.ReportFilterKey = id;
 				    id++;
 				}
 			}
@@ -3389,8 +3389,8 @@ namespace Welririx.Core.Reporting
 				_isInitialized = true;
 				//for root node load up report object
 				IAdhocReport report = (IAdhocReport)ServerApplication.NewComponent(_adhocRptCompMoniker, this.CurrentUser);
-            	report.CollectionAutoPage = (false);
-            	report.CollectionMaxRecords = (0);
+            	report.CollectionAutoPage = false;
+            	report.CollectionMaxRecords = 0;
 				report.ReportKey = _reportKey;
 				outcome = outcome + report.LoadByKey();
 				SetOrderByForCollection(report);
@@ -3400,7 +3400,7 @@ namespace Welririx.Core.Reporting
 				_listDeletedComp = new List<IComponent>();
 				if(outcome.IsSuccess)
 				{
-					CompList[_currentComp] = report as IComponent;
+					CompList[_currentComp] = report;
 					
 					outcome = outcome + LoadCriteriaPane();
 					//show move report link if report is public

@@ -207,34 +207,28 @@ namespace Welririx.Core.Reporting
             {
                 if (grid.State != null)
                 {
+                    #region columns {Product Table name, Business Area screen name ,Business Item screen name }
+
+                    for (int i = 0; i < dt.Columns.Count; i++)
                     {
+                        DataColumn dc = dt.Columns[i];
+                        GridColumn gridColumn = new GridColumn();
+                        gridColumn.DisplayName = dc.Caption;
+                        gridColumn.ID = dc.ColumnName;
+                        gridColumn.Bind = dc.ColumnName;
+                        gridColumn.Width = new Unit(grid.Width.Value / (dt.Columns.Count - 1));
+
+                        if (dc.ColumnName.Equals(_gTableMonikerColID))
                         {
-                            {
-                                #region columns {Product Table name, Business Area screen name ,Business Item screen name }
-
-                                for (int i = 0; i < dt.Columns.Count; i++)
-                                {
-                                    DataColumn dc = dt.Columns[i];
-                                    GridColumn gridColumn = new GridColumn();
-                                    gridColumn.DisplayName = dc.Caption;
-                                    gridColumn.ID = dc.ColumnName;
-                                    gridColumn.Bind = dc.ColumnName;
-                                    gridColumn.Width = new Unit(grid.Width.Value / (dt.Columns.Count - 1));
-
-                                    if (dc.ColumnName.Equals(_gTableMonikerColID))
-                                    {
-                                        gridColumn.HideAlways = true;
-                                        gridColumn.Width = new Unit(0);
-                                    }
-
-                                    grid.State.Columns.Add(gridColumn);
-                                }
-                                result = grid.State.AddData(dt, false);
-
-                                #endregion
-                            }
+                            gridColumn.HideAlways = true;
+                            gridColumn.Width = new Unit(0);
                         }
+
+                        grid.State.Columns.Add(gridColumn);
                     }
+                    result = grid.State.AddData(dt, false);
+
+                    #endregion
                 }
             }
         }
@@ -434,7 +428,7 @@ namespace Welririx.Core.Reporting
                 result += productFamily.Tables.SetOrderBy(new object[] { "Name", OrderByDirection.Ascending });
                 foreach (Welririx.MetaData.ITable table in productFamily.Tables)
                 {
-                    if ((int)table.PrimaryKey != 1) // exclude "dummy" table
+                    if (table.PrimaryKey != 1) // exclude "dummy" table
                         result += Page.AddCommand(new CmdAddTreeNode(_trTableClientId, productFamilyNode, ConstructTableNode(TableNodePrefix + table.PrimaryKey, table.Name + " (" + table.CommonID + ")")));
                 }
             }
