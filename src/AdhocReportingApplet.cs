@@ -361,11 +361,8 @@ namespace Welririx.Core.Reporting
                     using (FileStream fileStreamReportOutput = new FileStream(reportOutputFile, FileMode.Create))
                     {
                         myXslTrans.Transform(doc, null, fileStreamReportOutput);
-
-                        fileStreamReportOutput.Close();
                     }
 
-                    reader.Close();
                     doc = null;
                 }
             }
