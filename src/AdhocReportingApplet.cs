@@ -2925,7 +2925,7 @@ namespace Welririx.Core.Reporting
 					Page.AddCommand(cmdClearDDB);
 					foreach(AdhocCondition cond in enumUtil)
 					{
-						if( cond < AdhocCondition.IsMultipleOf && cond != AdhocCondition.DaysBeyond || cond == AdhocCondition.None)
+						if( AdhocTypes.Allows(true, cond) )
 						{
 							cmdDDS = new CmdAddDropDownSelection(controlId, enumUtil.GetDisplayText(cond), cond.ToString());
 							Page.AddCommand(cmdDDS);
@@ -2942,7 +2942,7 @@ namespace Welririx.Core.Reporting
 					Page.AddCommand(cmdClearDDB);
 					foreach(AdhocCondition cond in enumUtil)
 					{
-						if( cond <= AdhocCondition.IsBetween || cond >= AdhocCondition.DaysBeyond || cond == AdhocCondition.None)
+						if( AdhocTypes.Allows(false, cond) )
 						{
 							cmdDDS = new CmdAddDropDownSelection(controlId, enumUtil.GetDisplayText(cond), cond.ToString());
 							Page.AddCommand(cmdDDS);

@@ -109,10 +109,7 @@ namespace Welririx.Core.Reporting
 				return Warning("the property cannot be queried" + (type.Length > 0 ? " (type " + type + ")." : "."));
 			}
 			AdhocCondition cond = Condition;
-			bool allowed = AdhocTypes.IsText(type)
-				? cond < AdhocCondition.IsMultipleOf && cond != AdhocCondition.DaysBeyond || cond == AdhocCondition.None
-				: cond <= AdhocCondition.IsBetween || cond >= AdhocCondition.DaysBeyond || cond == AdhocCondition.None;
-			if (!allowed || (type == AdhocTypes.Timestamp && cond == AdhocCondition.IsMultipleOf))
+			if (!AdhocTypes.Allows(AdhocTypes.IsText(type), cond) || (type == AdhocTypes.Timestamp && cond == AdhocCondition.IsMultipleOf))
 			{
 				string text = ServerApplication.EnumerationsConfig.GetEnumerationUtil(typeof(AdhocCondition)).GetDisplayText(cond);
 				return Warning("the condition '" + text + "' cannot be used with a property of type " + type + ".");
@@ -300,6 +297,14 @@ namespace Welririx.Core.Reporting
 		public static bool IsText(string type)
 		{
 			return type == "VARCHAR" || type == "LONGVARCHAR" || type == "LONGVARCHARSRCH";
+		}
+
+		/// <summary>Whether a condition is offered for a text column, or else for a number or date column (see AdhocCondition).</summary>
+		public static bool Allows(bool text, AdhocCondition cond)
+		{
+			return text
+				? cond < AdhocCondition.IsMultipleOf && cond != AdhocCondition.DaysBeyond || cond == AdhocCondition.None
+				: cond <= AdhocCondition.IsBetween || cond >= AdhocCondition.DaysBeyond || cond == AdhocCondition.None;
 		}
 
 		public static bool IsNumber(string type)
